@@ -1128,11 +1128,11 @@ namespace VideUnDesert.Progression
                 // when there is no crew config or the crew is full; and Crew, Machine and Pump
                 // upgrades before the player owns a crew, machine or pump.
                 if (p.minLevel > Level) continue;
-                if (p.kind == PerkKind.Upgrade && Stacks(p.id) >= p.maxStacks) continue;
+                if (p.kind == PerkKind.Stat && Stacks(p.id) >= p.maxStacks) continue;
                 if (p.kind == PerkKind.Worker && (Game.Config.crew == null || s.workers >= Game.Config.crew.maxWorkers)) continue;
-                if (p.stat == Stat.Crew && p.kind == PerkKind.Upgrade && s.workers == 0) continue;            // l'efficacité d'une équipe ne tombe pas avant ses premières équipes
-                if (p.stat == Stat.Machine && p.kind == PerkKind.Upgrade && s.ownedMachines.Count == 0) continue; // pareil pour les machines
-                if (p.stat == Stat.Pump && p.kind == PerkKind.Upgrade && Structures.Owned(StructureKind.Pump) == 0) continue;  // l'efficacité des pompes ne tombe pas avant une pompe
+                if (p.stat == Stat.Crew && p.kind == PerkKind.Stat && s.workers == 0) continue;            // l'efficacité d'une équipe ne tombe pas avant ses premières équipes
+                if (p.stat == Stat.Machine && p.kind == PerkKind.Stat && s.ownedMachines.Count == 0) continue; // pareil pour les machines
+                if (p.stat == Stat.Pump && p.kind == PerkKind.Stat && Structures.Owned(StructureKind.Pump) == 0) continue;  // l'efficacité des pompes ne tombe pas avant une pompe
                 pool.Add(p);
             }
 
@@ -1159,7 +1159,7 @@ namespace VideUnDesert.Progression
             if (perk == null || s.gifts <= 0) return false;
             s.gifts--;
             s.giftsTaken++;
-            if (perk.kind == PerkKind.Upgrade)
+            if (perk.kind == PerkKind.Stat)
             {
                 s.perks.Add(perk.id);
             }

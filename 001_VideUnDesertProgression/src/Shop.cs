@@ -85,7 +85,7 @@ namespace VideUnDesert.Progression
             double gpl = Game.Config.GrainsPerLiter;
             // The manual tool uses the economy's fixed pick rate, already in grains, with no hand
             // bonus.
-            if (tool.kind == ToolKind.Manual)
+            if (tool.kind == ToolKind.Pick)
                 return Game.Config.economy.pickGrainsPerSecond;
 
             double hand = Bonus.Get(Stat.Hand);
@@ -139,7 +139,7 @@ namespace VideUnDesert.Progression
                     ToolDefinition tool = config.tools[i];
                     bool owned = state.ownedTools.Contains(tool.id);
                     float hand = Bonus.Get(Stat.Hand);
-                    string detail = tool.kind == ToolKind.Manual
+                    string detail = tool.kind == ToolKind.Pick
                         ? "1 grain par geste"
                         : tool.kind == ToolKind.Scoop
                             ? NumberFormat.Liters(tool.litersPerAction * hand) + " par geste"

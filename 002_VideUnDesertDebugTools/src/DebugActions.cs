@@ -874,7 +874,7 @@ namespace VideUnDesert.DebugTools
             // when there are several.
             foreach (PlacedStructure placed in site.Placed)
             {
-                if (placed != null && placed.Definition.kind == StructureKind.Concession)
+                if (placed != null && placed.Definition.kind == StructureKind.Claim)
                 {
                     target = placed;
                 }
@@ -919,7 +919,7 @@ namespace VideUnDesert.DebugTools
                 return "Indisponible ici.";
             }
             // the configured duration, bonuses included
-            float seconds = config.feverSeconds * Bonus.Get(Stat.FeverDuration);
+            float seconds = config.feverSeconds * Bonus.Get(Stat.FeverTime);
             // With feverSeconds 20 and a fever-duration bonus of 1.5, the fever runs 30 s; the
             // message rounds the seconds to a whole number.
             GameDirector.Instance.StartFever(seconds);

@@ -126,7 +126,7 @@ namespace VideUnDesert.Player
             // Clamping keeps a diagonal input from moving faster than a straight one.
             wish = Vector3.ClampMagnitude(wish, 1f);
             var speed = (input.SprintHeld ? tuning.sprintSpeed : tuning.walkSpeed)
-                      * Bonus.Get(Stat.MoveSpeed);
+                      * Bonus.Get(Stat.Speed);
             if (Grounded && wish.sqrMagnitude > 0.001f)
             {
                 var normal = field.SampleNormal(position);

@@ -96,7 +96,7 @@ namespace VideUnDesert.Player
                 return;
             }
 
-            if (tool != null && tool.kind == ToolKind.GrandSweep)
+            if (tool != null && tool.kind == ToolKind.Sweep)
             {
                 HasTarget = false;
                 Spool = 0f;
@@ -111,12 +111,12 @@ namespace VideUnDesert.Player
             if (tool != null)
             {
                 // Single fires once per press; every other kind repeats while the attack is held.
-                var held = tool.kind == ToolKind.Vortex
+                var held = tool.kind == ToolKind.Suction
                          ? input.AttackHeld
-                         : tool.kind == ToolKind.Single ? input.AttackPressed : input.AttackHeld;
+                         : tool.kind == ToolKind.Pick ? input.AttackPressed : input.AttackHeld;
                 // The fan only counts as active with the battery not empty (when it uses energy)
                 // and at least one free grain of room.
-                var active = held && tool.kind == ToolKind.Vortex
+                var active = held && tool.kind == ToolKind.Suction
                           && (tool.energyPerSecond <= 0 || state.battery > 0f)
                           && Game.FreeGrains >= 1;
 
@@ -196,7 +196,7 @@ namespace VideUnDesert.Player
             var ending = EndingState.Config;
             // Refuses under the same conditions that block a real wind-up. It skips the hold, and
             // the strike is then counted down by Sweep in Update.
-            if (Suspended || tool == null || tool.kind != ToolKind.GrandSweep || sweep == null
+            if (Suspended || tool == null || tool.kind != ToolKind.Sweep || sweep == null
                 || ending == null || !sweep.CanStart || strike >= 0f) return false;
             Charge = 1f;
             strike = Mathf.Max(0.01f, ending.sweep.swingSeconds * ending.sweep.strikeAt);
@@ -208,7 +208,7 @@ namespace VideUnDesert.Player
         public void SimulateUse(float seconds)
         {
             var tool = Game.CurrentTool;
-            if (tool == null || tool.kind == ToolKind.GrandSweep) return;
+            if (tool == null || tool.kind == ToolKind.Sweep) return;
             // The duration is cut into 60 Hz ticks, at least one. For example, 0.5 s gives 30
             // ticks. Each tick also runs down the cooldown, so shovel actions land at their real
             // rate.
@@ -223,7 +223,7 @@ namespace VideUnDesert.Player
         private void Use(ToolDefinition tool, GameState state, float dt)
         {
             // The vortex ignores the cooldown and works every call it is held.
-            if (tool.kind != ToolKind.Vortex && cooldown > 0f) return;
+            if (tool.kind != ToolKind.Suction && cooldown > 0f) return;
 
             var field = SandField.Instance;
             if (field == null) return;
@@ -239,7 +239,7 @@ namespace VideUnDesert.Player
             var perCubicMeter = Game.Config.GrainsPerCubicMeter;
             double grains;
 
-            if (tool.kind == ToolKind.Single)
+            if (tool.kind == ToolKind.Pick)
             {
                 // Single always yields exactly one grain, with 0.08 s between grains.
                 state.singleGrains += 1;
@@ -249,9 +249,9 @@ namespace VideUnDesert.Player
             else
             {
                 float liters;
-                if (tool.kind == ToolKind.Shovel)
+                if (tool.kind == ToolKind.Scoop)
                 {
-                    liters = tool.litersPerAction * Bonus.Get(Stat.DigAmount);
+                    liters = tool.litersPerAction * Bonus.Get(Stat.Hand);
                     // For example, 2 actions per second gives a 0.5 s cooldown; the 0.1 floor caps
                     // the wait at 10 s.
                     cooldown = 1f / Mathf.Max(0.1f, tool.actionsPerSecond);
@@ -264,17 +264,17 @@ namespace VideUnDesert.Player
                         // Drain is scaled so a full battery lasts batterySeconds × Stamina bonus ÷
                         // energyPerSecond. For example, with 60, 1 and 1 it lasts 60 s.
                         state.battery = Mathf.Max(0f, state.battery - tool.energyPerSecond * dt
-                            / (Game.Config.economy.batterySeconds * Bonus.Get(Stat.Stamina)));
+                            / (Game.Config.economy.batterySeconds * Bonus.Get(Stat.Battery)));
                     }
                     // A whirl that has not built up yet takes little
-                    liters = tool.litersPerSecond * Bonus.Get(Stat.DigAmount) * dt
+                    liters = tool.litersPerSecond * Bonus.Get(Stat.Hand) * dt
                            * Mathf.Clamp01(Spool * Spool + 0.05f);
                 }
 
                 // Litres become cubic metres (×0.001) and are capped at the free room converted to
                 // volume, so no more is asked for than fits. What Remove returns is converted back
                 // to grains.
-                var taken = field.Remove(hit, tool.radius * Bonus.Get(Stat.DigRadius),
+                var taken = field.Remove(hit, tool.radius * Bonus.Get(Stat.Reach),
                     Mathf.Min(liters * 0.001f, (float)(free / perCubicMeter)));
                 if (taken <= 0f) { Refuse(ToolFeedback.Missed, tool); return; }
                 grains = taken * perCubicMeter;
@@ -298,7 +298,7 @@ namespace VideUnDesert.Player
                 grainsThisFrame = 0;
             }
 
-            if (tool.kind == ToolKind.Vortex)
+            if (tool.kind == ToolKind.Suction)
             {
                 // The fan streams grains from around the hit to the hand, unless it whirls its own
                 var gathering = tool.vortexGrains > 0f;
@@ -336,13 +336,13 @@ namespace VideUnDesert.Player
                 {
                     var offset = UnityEngine.Random.insideUnitCircle * spread;
                     Fly(hit + new Vector3(offset.x, 0.03f, offset.y), tip,
-                        UnityEngine.Random.Range(0.2f, 0.28f), tool.kind == ToolKind.Single
+                        UnityEngine.Random.Range(0.2f, 0.28f), tool.kind == ToolKind.Pick
                             ? 0.065f : UnityEngine.Random.Range(0.03f, 0.042f));
                 }
             }
 
             // Only discrete actions shake the camera; the fan's stream does not.
-            if (impulse != null && tool.kind != ToolKind.Vortex) impulse.GenerateImpulseWithForce(tool.impulse);
+            if (impulse != null && tool.kind != ToolKind.Suction) impulse.GenerateImpulseWithForce(tool.impulse);
 
             Collected?.Invoke(tool, grains, hit);
         }
@@ -386,8 +386,8 @@ namespace VideUnDesert.Player
         {
             // Non-vortex tools wait 0.25 s before retrying. The fan reports a repeated refusal
             // only once, until a success resets LastFeedback to Worked.
-            if (tool.kind != ToolKind.Vortex) cooldown = 0.25f;
-            if (LastFeedback == feedback && tool.kind == ToolKind.Vortex) return;
+            if (tool.kind != ToolKind.Suction) cooldown = 0.25f;
+            if (LastFeedback == feedback && tool.kind == ToolKind.Suction) return;
             LastFeedback = feedback;
             Refused?.Invoke(feedback);
         }

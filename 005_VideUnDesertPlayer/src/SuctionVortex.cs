@@ -143,7 +143,7 @@ namespace VideUnDesert.Player
             float dt = Time.deltaTime;
             // sucking needs a vacuum with grains configured; active also needs the tool working
             // and not suspended.
-            bool sucking = definition != null && definition.kind == ToolKind.Vacuum && definition.vortexGrains > 0f;
+            bool sucking = definition != null && definition.kind == ToolKind.Suction && definition.vortexGrains > 0f;
             bool active = sucking && tool.Working && !tool.Suspended;
             Vector3 tip = view != null ? view.TipPosition : transform.position;
             SandField field = SandField.Instance;
@@ -187,7 +187,7 @@ namespace VideUnDesert.Player
             EndingConfig endConfig = EndingState.Config;
             // While a battery tool holds charge, the shader point follows the tool itself, with
             // the gather radius from the ending config and a faster flow.
-            if (definition != null && definition.kind == ToolKind.Battery && endConfig != null && tool.Charge > 0f)
+            if (definition != null && definition.kind == ToolKind.Sweep && endConfig != null && tool.Charge > 0f)
             {
                 Vector3 p = tool.transform.position;
                 Shader.SetGlobalVector(PointId, new Vector4(p.x, p.z, endConfig.sweep.chargeGather, flowSpeed * 1.6f));

@@ -70,7 +70,7 @@ namespace VideUnDesert.Player
         private void OnCollected(ToolDefinition definition, double grains, Vector3 point)
         {
             // Vacuum collections give no kick, since the vacuum's motion comes from work.
-            if (definition.kind != ToolKind.Vacuum) useTimer = 1f;
+            if (definition.kind != ToolKind.Suction) useTimer = 1f;
         }
 
         private void Swap(ToolDefinition definition)
@@ -104,7 +104,7 @@ namespace VideUnDesert.Player
             float dt = Time.deltaTime;
             // The floor of 0.05 s guards against a zero duration.
             if (useTimer > 0f) useTimer = Mathf.Max(0f, useTimer - dt / Mathf.Max(0.05f, current.useDuration));
-            bool sweeping = tool != null && current.kind == ToolKind.Vacuum && (tool.Working || tool.Spool > 0.02f);
+            bool sweeping = tool != null && current.kind == ToolKind.Suction && (tool.Working || tool.Spool > 0.02f);
             // While working, work aims at no less than 0.35, so the vacuum moves even at low
             // spool.
             work = Mathf.MoveTowards(work, sweeping ? Mathf.Max(tool.Spool, tool.Working ? 0.35f : 0f) : 0f, dt * 7f);
@@ -117,7 +117,7 @@ namespace VideUnDesert.Player
             float speed = motor != null ? motor.PlanarSpeed : 0f;
             bobTime += dt * (2f + speed * 1.4f);
             swayTime += dt;
-            bool charging = current.kind == ToolKind.Battery;
+            bool charging = current.kind == ToolKind.Sweep;
             if (charging)
             {
                 EndingConfig conf = EndingState.Config;
@@ -141,7 +141,7 @@ namespace VideUnDesert.Player
             float kick = Mathf.Sin((1f - useTimer) * Mathf.PI) * (useTimer > 0f ? 1f : 0f) + work;
             Vector3 at = current.viewPosition + current.usePosition * kick;
             Quaternion turn = Quaternion.Euler(current.viewEuler) * Quaternion.Euler(current.useEuler * kick);
-            if (current.kind == ToolKind.Battery)
+            if (current.kind == ToolKind.Sweep)
             {
                 // A full charge (wind 1) gives blowback -1, the full charge pose.
                 float blowback = -Mathf.Sin(wind * Mathf.PI * 0.5f);

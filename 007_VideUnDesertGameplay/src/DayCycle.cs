@@ -1,0 +1,77 @@
+/*
+ * The hour of the day. Until the ending has been seen the desert is stuck at its stuck hour; after
+ * it - or once hours were skipped - time flows: the clock GameState.endClock runs and the hour is
+ * read from it through DayCycleConfig.HourAtClock, with the ending's day length and night share.
+ * AddHours moves the clock on to the next time that hour comes, ResetToStuck stops it again. The
+ * sun's elevation comes from the config curve at the hour, and the stars come out as it sinks.
+ */
+using UnityEngine;
+using VideUnDesert.Progression;
+
+namespace VideUnDesert.Gameplay
+{
+    public sealed class DayCycle : MonoBehaviour
+    {
+        public static DayCycle Instance { get; private set; }
+
+        /// <summary>Set when hours were skipped before the end, so the clock flows from there.</summary>
+        private bool unstuck;
+
+        public DayCycleConfig Config => EndingState.Config != null ? EndingState.Config.dayCycle : null;
+
+        public bool Flowing => unstuck || EndingState.Stage >= EndingState.Seen;
+
+        /// <summary>True while a scene of the ending owns the sky.</summary>
+        public bool Held { get; private set; }
+
+        public float Hour
+        {
+            get
+            {
+                DayCycleConfig config = Config;
+                if (config == null) return EndingState.Config != null ? EndingState.Config.stuckHour : 13.6667f;
+                if (!Flowing) return config.stuckHour;
+                EndingConfig ending = EndingState.Config;
+                return config.HourAtClock(Game.State.endClock, ending.dayMinutes, ending.nightShare);
+            }
+        }
+
+        /// <summary>Degrees above the horizon at the current hour.</summary>
+        public float SunElevation => Config != null && Config.sunElevation != null ? Config.sunElevation.Evaluate(Hour) : 45f;
+
+        /// <summary>0 in daylight, 1 once the sun is 6° under the horizon, the end of civil twilight.</summary>
+        public float StarReveal => Mathf.Clamp01(-SunElevation / 6f);
+
+        private void Awake()
+        {
+            Instance = this;
+        }
+
+        private void OnDestroy()
+        {
+            if (Instance == this) Instance = null;
+        }
+
+        private void Update()
+        {
+            if (Flowing && !Held) Game.State.endClock += Time.deltaTime;
+        }
+
+        public void AddHours(float hours)
+        {
+            DayCycleConfig config = Config;
+            EndingConfig ending = EndingState.Config;
+            if (config == null || ending == null) return;
+            float hour = Hour;
+            unstuck = true;
+            GameState state = Game.State;
+            state.endClock = config.ClockAtHour(hour + hours, state.endClock, ending.dayMinutes, ending.nightShare);
+        }
+
+        public void ResetToStuck()
+        {
+            unstuck = false;
+            Game.State.endClock = 0f;
+        }
+    }
+}

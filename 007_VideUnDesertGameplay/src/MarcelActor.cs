@@ -1,0 +1,50 @@
+/*
+ * Stand-in for the ending's cinematic side of Marcel: the actor who leaves his stall, walks with
+ * the player, shows the tweezers and hands over the last grain. It holds the values the ending
+ * reports read, at rest - at home, not taken, not moving - with his home position from Awake, his
+ * head 1.7 m above his feet and his hand point. His GameObject carries a MerchantHead and an
+ * Animator child; Awake adds them, and the hand, when the scene did not.
+ */
+using UnityEngine;
+
+namespace VideUnDesert.Gameplay
+{
+    public sealed class MarcelActor : MonoBehaviour
+    {
+        public static MarcelActor Instance { get; private set; }
+
+        [SerializeField] private Transform hand;
+
+        public bool Taken { get; private set; }
+        public bool AtHome { get; private set; } = true;
+        public bool Moving { get; private set; }
+        public bool TweezersShown { get; private set; }
+        public Vector3 HomePosition { get; private set; }
+        public Vector3 HeadPosition => transform.position + Vector3.up * 1.7f;
+        public Transform HandPoint => hand;
+
+        private void Awake()
+        {
+            Instance = this;
+            HomePosition = transform.position;
+            if (GetComponent<MerchantHead>() == null) gameObject.AddComponent<MerchantHead>();
+            if (GetComponentInChildren<Animator>() == null)
+            {
+                GameObject model = new GameObject("Modèle");
+                model.transform.SetParent(transform, false);
+                model.AddComponent<Animator>();
+            }
+            if (hand == null)
+            {
+                hand = new GameObject("Main").transform;
+                hand.SetParent(transform, false);
+                hand.localPosition = new Vector3(0.3f, 1.1f, 0.3f);
+            }
+        }
+
+        private void OnDestroy()
+        {
+            if (Instance == this) Instance = null;
+        }
+    }
+}

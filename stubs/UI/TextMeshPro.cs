@@ -1,0 +1,49 @@
+/*
+ * Stand-in for the engine's TextMeshPro package (interface text): the text and its style are
+ * stored; nothing is drawn.
+ */
+using System;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    [Flags]
+    public enum FontStyles
+    {
+        Normal = 0,
+        Bold = 1,
+        Italic = 2
+    }
+
+    public enum TextAlignmentOptions
+    {
+        TopLeft,
+        Top,
+        TopRight,
+        Left,
+        Center,
+        Right,
+        BottomLeft,
+        Bottom,
+        BottomRight
+    }
+
+    public enum TextWrappingModes
+    {
+        NoWrap,
+        Normal
+    }
+
+    public abstract class TMP_Text : Graphic
+    {
+        public string text { get; set; } = "";
+        public float fontSize { get; set; } = 36f;
+        public FontStyles fontStyle { get; set; }
+        public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
+        public TextWrappingModes textWrappingMode { get; set; } = TextWrappingModes.Normal;
+    }
+
+    public sealed class TextMeshProUGUI : TMP_Text
+    {
+    }
+}

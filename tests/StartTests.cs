@@ -1,0 +1,52 @@
+/*
+ * The start as a player uses it: the menu's buttons, a new game's scene, the debug panel, the
+ * launch capture and quitting.
+ */
+using System.Diagnostics;
+using System.IO;
+using UnityEngine;
+using VideUnDesert.Host;
+using Xunit;
+
+namespace VideUnDesert.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void MenuShowsItsButtonsAndNewGameRunsTheGameScene()
+        {
+            Play.Boot();
+            Assert.Equal(new[] { "Vide un désert", "[Nouvelle partie]", "[Quitter]" }, Commands.Screen());
+            Assert.True(Commands.Click("Nouvelle partie"));
+            Commands.Wait(2f);
+            Assert.Contains(Commands.Screen(), line => line.EndsWith(" grains restants"));
+            Assert.True(Commands.Press("P"));
+            Assert.Contains("[Recommencer à zéro]", Commands.Screen());
+            Play.Clean();
+        }
+
+        [Fact]
+        public void QuitButtonEndsTheProgram()
+        {
+            Play.Boot();
+            Assert.True(Commands.Click("Quitter"));
+            Assert.True(Engine.QuitRequested);
+        }
+
+        [Fact]
+        public void CaptureWritesTheMenuPictureAndQuits()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "videundesert-capture-" + System.Guid.NewGuid().ToString("N"));
+            string host = Path.Combine(System.AppContext.BaseDirectory, "VideUnDesert.dll");
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
+            start.ArgumentList.Add(host);
+            start.ArgumentList.Add("-capture");
+            start.ArgumentList.Add(folder);
+            start.Environment["VIDEUNDESERT_DATA"] = folder + "-data";
+            using Process process = Process.Start(start);
+            process.StandardInput.Close();
+            Assert.True(process.WaitForExit(60000));
+            Assert.True(File.Exists(Path.Combine(folder, "menu.png")));
+        }
+    }
+}
