@@ -84,8 +84,9 @@ namespace VideUnDesert.Host
             notesPanel.SetActive(false);
 
             // Marcel's stall on the pad, Marcel himself behind it.
+            float pad = Progression.Game.Config.sandField.PadHeight;
             GameObject stall = new GameObject("Étal");
-            stall.transform.position = new Vector3(0f, 0f, 9f);
+            stall.transform.position = new Vector3(0f, pad, 9f);
             Merchant merchant = stall.AddComponent<Merchant>();
             Wire(merchant, "talkPoint", Point(stall.transform, "Comptoir", new Vector3(0f, 0f, -2f)));
             Wire(merchant, "funnel", Point(stall.transform, "Entonnoir", new Vector3(1.4f, 0.9f, 0f)));
@@ -102,7 +103,7 @@ namespace VideUnDesert.Host
 
             // The player, every component on one body, the camera pivot at eye height.
             GameObject body = new GameObject("Joueur");
-            body.transform.position = new Vector3(0f, 0f, 3f);
+            body.transform.position = new Vector3(0f, pad, 3f);
             body.AddComponent<CharacterController>();
             Transform eyes = Point(body.transform, "Tête", new Vector3(0f, 1.62f, 0f));
             eyes.gameObject.AddComponent<CinemachineCamera>().Priority = 10;
