@@ -1,8 +1,8 @@
 /*
  * What the start's input lines do: each stands in for the keyboard, the mouse or a look at the
  * screen. Wait runs frames, Press and Hold work a key or the left mouse button, Mouse moves the
- * pointer for one frame, Click presses an on-screen button by its caption, and Screen lists the
- * texts shown. The tests drive the game through the same calls.
+ * pointer (and turns the wheel) for one frame, Click presses an on-screen button by its caption,
+ * and Screen lists the texts shown. The tests drive the game through the same calls.
  */
 using System;
 using System.Collections.Generic;
@@ -47,9 +47,10 @@ namespace VideUnDesert.Host
             return true;
         }
 
-        public static void Mouse(float x, float y)
+        public static void Mouse(float x, float y, float wheel = 0f)
         {
             UnityEngine.InputSystem.Mouse.current.delta.Set(new Vector2(x, y));
+            UnityEngine.InputSystem.Mouse.current.scroll.Set(new Vector2(0f, wheel));
             Engine.Step();
         }
 
@@ -115,7 +116,7 @@ namespace VideUnDesert.Host
                     if (parts.Length == 0 || !Hold(parts[0], Number(parts, 1, 1f))) print("Touche inconnue : " + rest);
                     break;
                 case "mouse":
-                    Mouse(Number(parts, 0, 0f), Number(parts, 1, 0f));
+                    Mouse(Number(parts, 0, 0f), Number(parts, 1, 0f), Number(parts, 2, 0f));
                     break;
                 case "click":
                     if (!Click(rest)) print("Pas de bouton « " + rest + " » à l'écran.");
@@ -129,7 +130,7 @@ namespace VideUnDesert.Host
                     Application.Quit();
                     return false;
                 default:
-                    print("Commandes : wait <s>, press <touche>, hold <touche> <s>, mouse <dx> <dy>, click <bouton>, screen, quit");
+                    print("Commandes : wait <s>, press <touche>, hold <touche> <s>, mouse <dx> <dy> [molette], click <bouton>, screen, quit");
                     break;
             }
             return !Engine.QuitRequested;

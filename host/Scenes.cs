@@ -164,6 +164,7 @@ namespace VideUnDesert.Host
             Wire(builder, "input", input);
             Wire(builder, "tool", tool);
             Wire(builder, "aim", eyes);
+            Wire(builder, "label", Text(canvas, "Construction"));
             Happenings happenings = new GameObject("Imprévus").AddComponent<Happenings>();
             Wire(happenings, "player", body.transform);
             Wire(happenings, "input", input);

@@ -1,13 +1,14 @@
 /*
- * The mini-excavator, present once the player owns a machine (Game.OwnedMachine), its pose kept in
- * GameState so it is found where it was left. Driven, it moves at its definition's speeds over the
- * sand. Its aim stays on the ring the bucket can reach; holding dig runs the bucket cycle (plunge,
- * crowd, lift, dump, return), the plunge taking a bucket from the sand into machineGrains up to
- * the machine's load, with a jolt. Near the stall the load is tipped and sold. A frozen site
- * neither digs nor tips.
+ * The mini-excavator, present once the player owns a machine (Game.OwnedMachine), seated on the
+ * sand where GameState's pose left it. With the engine on it drives at its definition's speeds.
+ * Its aim stays on the ring the bucket reaches; holding dig runs the bucket cycle (plunge, crowd,
+ * lift, dump, return), the plunge striking the sand with a jolt and taking a bucket into
+ * machineGrains, up to the machine's load. Within depositRange of the stall's funnel the load is
+ * tipped and sold. A frozen site neither digs nor tips.
  */
 using System;
 using UnityEngine;
+using VideUnDesert.Audio;
 using VideUnDesert.Progression;
 
 namespace VideUnDesert.Gameplay
@@ -56,16 +57,15 @@ namespace VideUnDesert.Gameplay
         {
             GameState state = Game.State;
             yaw = transform.eulerAngles.y;
-            if (state.hasMachinePose)
-            {
-                yaw = state.machineYaw;
-                Place(new Vector3(state.machineX, 0f, state.machineZ));
-            }
+            if (!state.hasMachinePose) return;
+            yaw = state.machineYaw;
+            transform.position = new Vector3(state.machineX, 0f, state.machineZ);
         }
 
         public void SetEngine(bool on)
         {
             engine = on;
+            AudioManager.SetLoop("moteur", on);
         }
 
         public void Drive(float forward, float turn)
@@ -99,10 +99,12 @@ namespace VideUnDesert.Gameplay
             if (definition == null) return;
             float dt = Time.deltaTime;
 
-            float wanted = !engine || Busy ? 0f : forward >= 0f ? forward * definition.driveSpeed : forward * definition.reverseSpeed;
+            // Tracks turn on the spot; the machine stands still while the bucket works.
+            bool moving = engine && !Busy;
+            float wanted = !moving ? 0f : forward >= 0f ? forward * definition.driveSpeed : forward * definition.reverseSpeed;
             speed = Mathf.MoveTowards(speed, wanted, definition.acceleration * dt);
-            if (engine && !Busy) yaw += turn * definition.turnSpeed * dt;
-            if (Mathf.Abs(speed) > 0.001f || engine) Place(transform.position + Quaternion.Euler(0f, yaw, 0f) * Vector3.forward * speed * dt);
+            if (moving) yaw += turn * definition.turnSpeed * dt;
+            Place(transform.position + Quaternion.Euler(0f, yaw, 0f) * Vector3.forward * speed * dt);
 
             if (SiteFreeze.Frozen) return;
             if (!Busy && DigHeld && engine && AimValid)
@@ -115,12 +117,13 @@ namespace VideUnDesert.Gameplay
             Tip(definition, dt);
         }
 
+        /// <summary>Seats the machine on the sand inside the field and keeps its pose in the state.</summary>
         private void Place(Vector3 position)
         {
             SandField field = SandField.Instance;
-            if (field != null)
+            if (field != null && field.Ready)
             {
-                position = field.ClampInside(position, Present ? Definition.keepOut : 2f);
+                position = field.ClampInside(position, Definition.keepOut);
                 position.y = field.SampleHeight(position);
             }
             transform.SetPositionAndRotation(position, Quaternion.Euler(0f, yaw, 0f));
@@ -138,6 +141,7 @@ namespace VideUnDesert.Gameplay
             {
                 struck = true;
                 Scoop(definition);
+                AudioManager.PlayAt("godet", target);
                 Jolted?.Invoke(0.4f);
             }
             float total = definition.plungeSeconds + definition.crowdSeconds + definition.liftSeconds
@@ -165,8 +169,9 @@ namespace VideUnDesert.Gameplay
         {
             GameState state = Game.State;
             Merchant merchant = Merchant.Instance;
-            if (state.machineGrains <= 0d || merchant == null
-                || Vector3.Distance(transform.position, merchant.FunnelPoint) > definition.depositRange) return;
+            if (state.machineGrains <= 0d || merchant == null) return;
+            Vector3 funnel = merchant.FunnelPoint - transform.position;
+            if (new Vector2(funnel.x, funnel.z).magnitude > definition.depositRange) return;
             double grains = Math.Min(state.machineGrains, definition.tipLitersPerSecond * dt * Game.Config.GrainsPerLiter);
             state.machineGrains -= grains;
             state.machineSold += grains;

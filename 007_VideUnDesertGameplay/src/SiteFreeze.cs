@@ -2,7 +2,7 @@
  * Stops the whole site once the ending has stopped it - crew, machine, pumps and industry - and
  * lets it run again otherwise. Refresh reads EndingState.Stopped into Frozen, which the site's
  * workers check every frame, and parks the machine at once. TakeLoads settles what is still in
- * transit, selling the machine's bucket load so the receipt counts it.
+ * transit, the crew's barrows and the machine's load, selling them so the receipt counts them.
  */
 using VideUnDesert.Progression;
 
@@ -32,6 +32,7 @@ namespace VideUnDesert.Gameplay
 
         public static void TakeLoads()
         {
+            if (WorkSite.Instance != null) WorkSite.Instance.TakeLoads();
             GameState state = Game.State;
             if (state.machineGrains <= 0d) return;
             state.machineSold += state.machineGrains;

@@ -1,10 +1,10 @@
 /*
  * The building site around the stall: it checks where a structure may go, places it from the
- * stock and keeps the placed pieces in step with GameState.structures. CanPlace applies the
- * StructuresConfig distances (the stall, the jar, the spacing between pieces, wider between two
- * industrial ones), the field's edge, a claim's reach for industry, and Marcel's level, with the
- * refusal said in French. Belts are checked by length and stall and jar distances. Place takes one
- * piece from the stock and records it; RequestResolve rebuilds the pieces from the state.
+ * stock and keeps the placed pieces in step with GameState.structures. A spot must be in the
+ * desert, clear of the stall and the jar, spaced from the other pieces (wider between two
+ * industrial ones), inside a claim's reach for industry, and Marcel must have reached the piece's
+ * level; each refusal is said in French. A belt also keeps between beltMin and its length, and an
+ * end laid within beltJoin of another belt's end joins it there. RequestResolve rebuilds the pieces.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -36,7 +36,7 @@ namespace VideUnDesert.Gameplay
 
         private void Update()
         {
-            if (!resolve) return;
+            if (!resolve || SandField.Instance == null || !SandField.Instance.Ready) return;
             resolve = false;
             foreach (PlacedStructure piece in placed) Destroy(piece.gameObject);
             placed.Clear();
@@ -57,34 +57,13 @@ namespace VideUnDesert.Gameplay
 
         public bool CanPlace(StructureDefinition definition, Vector3 at, out string reason)
         {
-            if (!Ground(definition, at, out reason)) return false;
-            StructuresConfig config = Game.Config.structures;
-            foreach (PlacedStructure piece in placed)
-            {
-                float keep = definition.industry && piece.Definition.industry ? config.industrySpacing : config.spacing;
-                if (Flat(piece.transform.position, at) < keep)
-                {
-                    reason = $"Trop près : {keep:0} m au moins entre deux constructions.";
-                    return false;
-                }
-            }
-            if (definition.industry && definition.kind != StructureKind.Claim && !Covers(StructureKind.Claim, at))
-            {
-                reason = "Hors concession : à poser à portée d'un mât de concession.";
-                return false;
-            }
-            if (Marcel.Level < definition.minLevel)
-            {
-                reason = $"Marcel doit être au niveau {definition.minLevel}.";
-                return false;
-            }
-            return true;
+            return Fits(definition, at, at, out reason);
         }
 
         public bool CanPlaceBelt(StructureDefinition definition, Vector3 start, Vector3 end, out string reason)
         {
             StructuresConfig config = Game.Config.structures;
-            float length = Flat(start, end);
+            float length = Flat(Join(start), Join(end));
             float longest = Structures.BeltLength(definition);
             if (config != null && length < config.beltMin)
             {
@@ -96,23 +75,17 @@ namespace VideUnDesert.Gameplay
                 reason = $"Trop long : {longest:0} m au plus.";
                 return false;
             }
-            if (!Ground(definition, start, out reason) || !Ground(definition, end, out reason)) return false;
-            if (Marcel.Level < definition.minLevel)
-            {
-                reason = $"Marcel doit être au niveau {definition.minLevel}.";
-                return false;
-            }
-            return true;
+            return Fits(definition, Join(start), Join(end), out reason);
         }
 
         public PlacedStructure Place(StructureDefinition definition, Vector3 at)
         {
-            return Record(definition, new StructureState { id = definition.id, x = at.x, z = at.z, x2 = at.x, z2 = at.z });
+            return Record(definition, at, at);
         }
 
         public PlacedStructure Place(StructureDefinition definition, Vector3 start, Vector3 end)
         {
-            return Record(definition, new StructureState { id = definition.id, x = start.x, z = start.z, x2 = end.x, z2 = end.z });
+            return Record(definition, Join(start), Join(end));
         }
 
         /// <summary>Takes a placed piece back into the stock.</summary>
@@ -127,17 +100,73 @@ namespace VideUnDesert.Gameplay
             Structures.NotifyChanged();
         }
 
-        /// <summary>Whether a placed piece of this kind reaches the point.</summary>
-        public bool Covers(StructureKind kind, Vector3 point)
+        /// <summary>The placed piece of the kind whose reach holds the point - a hydraulic unit's hoses
+        /// reach hoseRange - or null.</summary>
+        public PlacedStructure Reaching(StructureKind kind, Vector3 point)
         {
             foreach (PlacedStructure piece in placed)
             {
-                if (piece.Definition.kind == kind && Flat(piece.transform.position, point) <= piece.Definition.reach) return true;
+                float reach = kind == StructureKind.Hydraulic ? Game.Config.structures.hoseRange : piece.Definition.reach;
+                if (piece.Definition.kind == kind && Flat(piece.transform.position, point) <= reach) return piece;
             }
-            return false;
+            return null;
         }
 
-        /// <summary>The checks every piece and both ends of a belt share: the stop, the field, the stall and the jar.</summary>
+        /// <summary>The sandiest of a few spots drawn within the radius of the centre.</summary>
+        public static Vector3 SandNear(Vector3 center, float radius)
+        {
+            SandField field = SandField.Instance;
+            Vector3 best = center;
+            float most = -1f;
+            for (int i = 0; i < 16 && field != null; i++)
+            {
+                Vector2 offset = Random.insideUnitCircle * radius;
+                Vector3 spot = field.ClampInside(center + new Vector3(offset.x, 0f, offset.y), 1f);
+                float sand = field.SampleSand(spot);
+                if (sand > most)
+                {
+                    most = sand;
+                    best = spot;
+                }
+            }
+            return best;
+        }
+
+        /// <summary>Every rule but a belt's length, for the piece laid from a to b (a point when a is b).</summary>
+        private bool Fits(StructureDefinition definition, Vector3 a, Vector3 b, out string reason)
+        {
+            if (!Ground(definition, a, out reason) || !Ground(definition, b, out reason)) return false;
+            StructuresConfig config = Game.Config.structures;
+            bool belt = definition.kind == StructureKind.Conveyor;
+            foreach (PlacedStructure piece in placed)
+            {
+                Vector3 from = piece.From;
+                Vector3 to = piece.To;
+                // Belts laid end to end do not keep apart.
+                if (belt && piece.Definition.kind == StructureKind.Conveyor
+                    && (Flat(a, to) < 0.01f || Flat(b, from) < 0.01f || Flat(a, from) < 0.01f || Flat(b, to) < 0.01f)) continue;
+                float keep = definition.industry && piece.Definition.industry ? config.industrySpacing : config.spacing;
+                float gap = Mathf.Min(Mathf.Min(Gap(a, from, to), Gap(b, from, to)), Mathf.Min(Gap(from, a, b), Gap(to, a, b)));
+                if (gap < keep)
+                {
+                    reason = $"Trop près : {piece.Definition.title} à moins de {keep:0} m.";
+                    return false;
+                }
+            }
+            if (definition.industry && definition.kind != StructureKind.Claim && Reaching(StructureKind.Claim, a) == null)
+            {
+                reason = "Hors concession : l'industrie se pose à portée d'un mât de concession.";
+                return false;
+            }
+            if (Marcel.Level < definition.minLevel)
+            {
+                reason = $"Marcel doit être au niveau {definition.minLevel}.";
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>The checks for one point: the stop, the field, the stall and the jar.</summary>
         private bool Ground(StructureDefinition definition, Vector3 at, out string reason)
         {
             reason = string.Empty;
@@ -172,10 +201,24 @@ namespace VideUnDesert.Gameplay
             return true;
         }
 
-        private PlacedStructure Record(StructureDefinition definition, StructureState state)
+        /// <summary>A belt's end within beltJoin of another belt's end, moved onto it.</summary>
+        private Vector3 Join(Vector3 end)
+        {
+            float join = Game.Config.structures != null ? Game.Config.structures.beltJoin : 0f;
+            foreach (PlacedStructure piece in placed)
+            {
+                if (piece.Definition.kind != StructureKind.Conveyor) continue;
+                if (Flat(piece.To, end) <= join) return piece.To;
+                if (Flat(piece.From, end) <= join) return piece.From;
+            }
+            return end;
+        }
+
+        private PlacedStructure Record(StructureDefinition definition, Vector3 from, Vector3 to)
         {
             GameState game = Game.State;
             if (!game.stock.Remove(definition.id)) return null;
+            StructureState state = new StructureState { id = definition.id, x = from.x, z = from.z, x2 = to.x, z2 = to.z };
             game.structures.Add(state);
             PlacedStructure piece = Spawn(definition, state);
             game.NotifyChanged();
@@ -186,11 +229,20 @@ namespace VideUnDesert.Gameplay
         private PlacedStructure Spawn(StructureDefinition definition, StructureState state)
         {
             GameObject body = definition.prefab != null ? Instantiate(definition.prefab, transform) : new GameObject(definition.title);
-            body.transform.SetParent(transform, true);
+            body.transform.SetParent(transform, false);
             PlacedStructure piece = body.AddComponent<PlacedStructure>();
             piece.Seat(definition, state);
             placed.Add(piece);
             return piece;
+        }
+
+        /// <summary>Distance on the ground from a point to the segment a-b.</summary>
+        public static float Gap(Vector3 point, Vector3 a, Vector3 b)
+        {
+            Vector2 p = new Vector2(point.x - a.x, point.z - a.z);
+            Vector2 ab = new Vector2(b.x - a.x, b.z - a.z);
+            float t = ab.sqrMagnitude > 0.0001f ? Mathf.Clamp01((p.x * ab.x + p.y * ab.y) / ab.sqrMagnitude) : 0f;
+            return (p - ab * t).magnitude;
         }
 
         private static float Flat(Vector3 a, Vector3 b)

@@ -1,7 +1,9 @@
 /*
  * The crew's dig site, marked by the flag. Place plants the flag at a point and records it in
- * GameState; every hired worker then stands on a ring around the flag and digs there. The crew is
- * rebuilt whenever the flag moves or the number of workers changes.
+ * GameState; with workers hired and no flag yet, it is planted flagDistance from the stall, away
+ * from the jar. Every hired worker then stands on a ring around the flag and digs there. The crew
+ * is rebuilt whenever the flag moves or the number of workers changes; TakeLoads has each worker
+ * deliver what he carries.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -32,6 +34,14 @@ namespace VideUnDesert.Gameplay
         private void Update()
         {
             GameState state = Game.State;
+            CrewConfig config = Game.Config.crew;
+            StructureSite site = StructureSite.Instance;
+            if (state.workers > 0 && !state.hasFlag && config != null && site != null)
+            {
+                Vector2 jar = Game.Config.sandField.jarCenter;
+                Vector3 away = site.StallPoint - new Vector3(jar.x, site.StallPoint.y, jar.y);
+                Place(site.StallPoint + away.normalized * config.flagDistance);
+            }
             if (crew.Count != (state.flagPlanted ? state.workers : 0) || planted != state.flagPlanted) Rebuild();
         }
 
@@ -46,8 +56,14 @@ namespace VideUnDesert.Gameplay
             Rebuild();
         }
 
+        public void TakeLoads()
+        {
+            foreach (Worker worker in crew) worker.Deliver();
+        }
+
         private void Rebuild()
         {
+            TakeLoads();
             foreach (Worker worker in crew) Destroy(worker.gameObject);
             crew.Clear();
             GameState state = Game.State;
