@@ -32,7 +32,7 @@ namespace VideUnDesert.Gameplay
 
         public bool SaveNow()
         {
-            if (SaveGame.Suppressed || EndingDirector.Busy || player == null) return false;
+            if (EndingDirector.Busy || player == null) return false;
             return SaveGame.Save(player.transform.position, player.Pan);
         }
     }

@@ -4,7 +4,8 @@
  * and scaled so the live volume starts at targetVolume. It answers height, sand depth and normal
  * queries by bilinear sampling, keeps positions inside the field, casts rays on the surface, takes
  * sand (adding it to GameState.removedVolume), thins it to patches or clears it, and mirrors its
- * live volume into EndingState.FieldVolume.
+ * live volume into EndingState.FieldVolume. It wakes before the GameDirector, so a loaded save
+ * finds it built and can hand its sand depths back (SandBytes, RestoreSand).
  */
 using System;
 using UnityEngine;
@@ -12,6 +13,7 @@ using VideUnDesert.Progression;
 
 namespace VideUnDesert.Gameplay
 {
+    [DefaultExecutionOrder(-200)]
     public sealed class SandField : MonoBehaviour
     {
         public static SandField Instance { get; private set; }
@@ -273,6 +275,21 @@ namespace VideUnDesert.Gameplay
             }
             Recount();
             return volume;
+        }
+
+        /// <summary>The sand depths as bytes, for the save.</summary>
+        public byte[] SandBytes()
+        {
+            var bytes = new byte[sand.Length * sizeof(float)];
+            Buffer.BlockCopy(sand, 0, bytes, 0, bytes.Length);
+            return bytes;
+        }
+
+        /// <summary>Takes back the depths SandBytes gave and recounts the volume.</summary>
+        public void RestoreSand(byte[] bytes)
+        {
+            Buffer.BlockCopy(bytes, 0, sand, 0, bytes.Length);
+            Recount();
         }
 
         public void Clear()

@@ -1,6 +1,6 @@
 /*
- * The "what's new" panel. Open shows GameConfig.notes - the version and title, then the first
- * tab's title, lines and how-to - and hands the mouse to the panel: gameplay input off, cursor
+ * The "what's new" panel. Open shows GameConfig.notes - the version and title, then every tab's
+ * name, title, lines and how-to - and hands the mouse to the panel: gameplay input off, cursor
  * free. Escape or the close button closes it and gives both back.
  */
 using System.Text;
@@ -52,16 +52,19 @@ namespace VideUnDesert.UI
 
         private static string Body(PatchNotesConfig notes)
         {
-            if (notes.notes == null || notes.notes.Length == 0) return string.Empty;
-            PatchNote note = notes.notes[0];
+            if (notes.notes == null) return string.Empty;
             var text = new StringBuilder();
-            text.AppendLine(note.title);
-            if (note.lines != null)
+            foreach (PatchNote note in notes.notes)
             {
-                foreach (string line in note.lines) text.AppendLine("• " + line);
+                if (text.Length > 0) text.AppendLine();
+                text.AppendLine($"{note.tab} : {note.title}");
+                if (note.lines != null)
+                {
+                    foreach (string line in note.lines) text.AppendLine("• " + line);
+                }
+                if (!string.IsNullOrEmpty(note.howTo)) text.AppendLine(note.howTo);
             }
-            if (!string.IsNullOrEmpty(note.howTo)) text.AppendLine().Append(note.howTo);
-            return text.ToString();
+            return text.ToString().TrimEnd();
         }
 
         /// <summary>Gives the controls to the game (true) or to the panel (false).</summary>
