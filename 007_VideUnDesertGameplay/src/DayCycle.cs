@@ -1,9 +1,10 @@
 /*
  * The hour of the day. Until the ending has been seen the desert is stuck at its stuck hour; after
- * it - or once hours were skipped - time flows: the clock GameState.endClock runs and the hour is
- * read from it through DayCycleConfig.HourAtClock, with the ending's day length and night share.
- * AddHours moves the clock on to the next time that hour comes, ResetToStuck stops it again. The
- * sun's elevation comes from the config curve at the hour, and the stars come out as it sinks.
+ * it - or once hours were skipped - time flows: the clock GameState.endClock runs from 13 h 41 and
+ * the hour is read from it through DayCycleConfig.HourAtClock, with the ending's day length and
+ * night share. The clock holds while the ending's sequence owns the sky. AddHours moves the clock
+ * on to the next time that hour comes, ResetToStuck stops it again. The sun's elevation comes from
+ * the config curve at the hour, and the stars come out as it sinks.
  */
 using UnityEngine;
 using VideUnDesert.Progression;
@@ -14,15 +15,13 @@ namespace VideUnDesert.Gameplay
     {
         public static DayCycle Instance { get; private set; }
 
-        /// <summary>Set when hours were skipped before the end, so the clock flows from there.</summary>
-        private bool unstuck;
-
         public DayCycleConfig Config => EndingState.Config != null ? EndingState.Config.dayCycle : null;
 
-        public bool Flowing => unstuck || EndingState.Stage >= EndingState.Seen;
+        /// <summary>After the end, or before it once hours were skipped (the clock left zero).</summary>
+        public bool Flowing => EndingState.Stage >= EndingState.Seen || Game.State.endClock > 0f;
 
         /// <summary>True while a scene of the ending owns the sky.</summary>
-        public bool Held { get; private set; }
+        public bool Held => EndingDirector.Active;
 
         public float Hour
         {
@@ -62,15 +61,12 @@ namespace VideUnDesert.Gameplay
             DayCycleConfig config = Config;
             EndingConfig ending = EndingState.Config;
             if (config == null || ending == null) return;
-            float hour = Hour;
-            unstuck = true;
             GameState state = Game.State;
-            state.endClock = config.ClockAtHour(hour + hours, state.endClock, ending.dayMinutes, ending.nightShare);
+            state.endClock = Mathf.Max(0.01f, config.ClockAtHour(Hour + hours, state.endClock, ending.dayMinutes, ending.nightShare));
         }
 
         public void ResetToStuck()
         {
-            unstuck = false;
             Game.State.endClock = 0f;
         }
     }

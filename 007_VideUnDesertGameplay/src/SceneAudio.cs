@@ -1,9 +1,10 @@
 /*
  * Keeps the music and the ambience loops in step with the ending's stage and the hour. Before the
- * end the ending's music is off; once it has been seen the after theme (EndingState.MusicId) plays,
- * the night loop comes in with the night hours and the tide loop while the tide is out. Apply sets
- * them at once with the given music fade; Update applies again whenever the stage or the night
- * changes.
+ * end there is no ending music. At the stop the sea under the swept desert is heard faintly (the
+ * tide loop at waitAmbience). Once the end has been seen the tide loop plays in full and the day
+ * plays the after theme (EndingState.MusicId); in the night band of EndingConfig.NightMusic the
+ * theme fades out and the night loop comes in. Apply sets them at once with the given music fade;
+ * Update applies again whenever the stage or the night changes.
  */
 using UnityEngine;
 using VideUnDesert.Audio;
@@ -30,36 +31,34 @@ namespace VideUnDesert.Gameplay
 
         private void Update()
         {
-            if (stage != EndingState.ShownStage || night != IsNight())
-            {
-                EndingConfig config = EndingState.Config;
-                Apply(config != null ? config.after.musicFade : 0f);
-            }
+            EndingConfig config = EndingState.Config;
+            if (config == null || (stage == EndingState.ShownStage && night == IsNight(config))) return;
+            // The sweep's stop fades the music on its own time, the day and the night on theirs.
+            Apply(EndingState.ShownStage == EndingState.OneGrain ? config.sweepMusicFade : config.after.musicFade);
         }
 
         public void Apply(float musicFade)
         {
-            stage = EndingState.ShownStage;
-            night = IsNight();
             EndingConfig config = EndingState.Config;
             if (config == null) return;
+            stage = EndingState.ShownStage;
+            night = IsNight(config);
 
-            string music = stage >= EndingState.Seen ? EndingState.MusicId : null;
+            string music = stage >= EndingState.Seen && !night ? EndingState.MusicId : null;
             if (string.IsNullOrEmpty(music)) AudioManager.StopMusic(musicFade);
             else if (AudioManager.MusicId != music) AudioManager.PlayMusic(music, musicFade);
 
             EndingWorldConfig world = config.world;
             if (world == null) return;
-            EndingWorld scene = EndingWorld.Instance;
             AudioManager.SetLoop(world.nightCue, night, world.nightVolume);
-            AudioManager.SetLoop(world.tideCue, scene != null && scene.Tide.Shown, world.tideVolume);
+            float tide = stage >= EndingState.Seen ? 1f : config.waitAmbience;
+            AudioManager.SetLoop(world.tideCue, stage >= EndingState.OneGrain, world.tideVolume * tide);
         }
 
-        private bool IsNight()
+        private static bool IsNight(EndingConfig config)
         {
-            EndingConfig config = EndingState.Config;
             DayCycle day = DayCycle.Instance;
-            return config != null && day != null && EndingState.ShownStage >= EndingState.Seen && config.NightMusic(day.Hour);
+            return day != null && EndingState.ShownStage >= EndingState.Seen && config.NightMusic(day.Hour);
         }
     }
 }

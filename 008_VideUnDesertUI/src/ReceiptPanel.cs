@@ -1,10 +1,11 @@
 /*
  * Marcel's receipt at the end. Show composes its lines from EndingReceipt.From and the EndingConfig
- * receipt labels - where every grain came from, the finds, orders, scarabs and meteorites, the
- * working time, the night offered, the balance and the signature - then prints them one by one on
- * the AfterLook timings after the black and the paper's entrance. Phase names the step, Printed
- * and Lines count the lines, Complete says all are out. The layout figures come from a plain text
- * measure: a character is half the font size wide and a line 1.35 times it high.
+ * receipt labels - the head, where every grain came from down to the one in the eye, the total,
+ * the finds, orders, scarabs, meteorites and working time, the notes, the signature and the thanks,
+ * with rules between the parts - then prints them one by one after the black and the paper's
+ * entrance, each line taking its AfterLook time (head, rule, line, total, note, sign). Phase names
+ * the step, Printed and Lines count the lines, Complete says all are out. The layout figures come
+ * from a plain text measure: a character is half the font size wide and a line 1.35 times it high.
  */
 using System.Collections.Generic;
 using TMPro;
@@ -24,6 +25,9 @@ namespace VideUnDesert.UI
         [SerializeField] private float screenHeight = 1080f;
 
         private readonly List<string> lines = new List<string>();
+        /// <summary>The seconds each printed line holds the head before the next.</summary>
+        private readonly List<float> times = new List<float>();
+        private int total = -1;
         private float timer;
 
         public bool Shown { get; private set; }
@@ -46,8 +50,18 @@ namespace VideUnDesert.UI
         public float ScreenHeight => screenHeight;
 
         private static AfterLook After => EndingState.Config != null ? EndingState.Config.after : new AfterLook();
+
         /// <summary>The lines on the paper once shown, else those the state would print now.</summary>
-        private List<string> Current => Shown ? lines : Compose();
+        private List<string> Current
+        {
+            get
+            {
+                if (Shown) return lines;
+                var composed = new List<string>();
+                Compose(composed, new List<float>());
+                return composed;
+            }
+        }
 
         private void Start()
         {
@@ -56,8 +70,7 @@ namespace VideUnDesert.UI
 
         public void Show()
         {
-            lines.Clear();
-            lines.AddRange(Compose());
+            total = Compose(lines, times);
             Shown = true;
             Printed = 0;
             Phase = "noir";
@@ -85,16 +98,12 @@ namespace VideUnDesert.UI
                 return;
             }
             Phase = "impression";
-            Printed++;
-            bool total = lines[Printed - 1].StartsWith(EndingState.Config.receiptTotal + " :");
-            AudioManager.Play(total ? after.totalCue : after.lineCue);
+            AudioManager.Play(Printed == total ? after.totalCue : after.lineCue);
+            timer = times[Printed++];
             if (text != null) text.text = string.Join("\n", lines.GetRange(0, Printed));
-            // The head, the total and the signature each take their own time.
-            timer = Printed <= 2 ? after.headSeconds
-                  : total ? after.totalSeconds
-                  : Printed >= lines.Count - 1 ? after.signSeconds
-                  : after.lineSeconds;
-            if (Complete) Phase = "fini";
+            if (!Complete) return;
+            Phase = "fini";
+            AudioManager.Play(after.tearCue);
         }
 
         private float Measure(string line)
@@ -102,35 +111,50 @@ namespace VideUnDesert.UI
             return line.Length * fontSize * 0.5f;
         }
 
-        private static List<string> Compose()
+        /// <summary>Fills the lines and their print times; returns the index of the total line.</summary>
+        private int Compose(List<string> texts, List<float> seconds)
         {
-            var composed = new List<string>();
+            texts.Clear();
+            seconds.Clear();
             EndingConfig config = EndingState.Config;
-            if (config == null) return composed;
+            if (config == null) return -1;
+            AfterLook after = config.after;
             EndingReceipt receipt = EndingReceipt.From(Game.State, Game.Config);
-            composed.Add(config.receiptTitle);
-            composed.Add(config.receiptHouse);
-            composed.Add(Row(config.receiptHand, receipt.sources[EndingReceipt.Hand]));
-            composed.Add(Row(config.receiptCrew, receipt.sources[EndingReceipt.Crew]));
-            composed.Add(Row(config.receiptMachine, receipt.sources[EndingReceipt.Machine]));
-            composed.Add(Row(config.receiptPumps, receipt.sources[EndingReceipt.Pumps]));
-            composed.Add(Row(config.receiptIndustry, receipt.sources[EndingReceipt.Industry]));
-            composed.Add(Row(config.receiptBroom, receipt.sources[EndingReceipt.Broom]));
-            composed.Add(Row(config.receiptOther, receipt.other));
-            composed.Add(Row(config.receiptEye, receipt.eye));
-            composed.Add(Row(config.receiptTotal, receipt.total));
-            composed.Add($"{config.receiptFinds} : {string.Format(config.receiptFindsOf, receipt.finds, receipt.findsTotal)}");
-            composed.Add($"{config.receiptOrders} : {receipt.orders}");
-            composed.Add($"{config.receiptScarabs} : {receipt.scarabs}");
-            composed.Add($"{config.receiptMeteors} : {receipt.meteors}");
-            composed.Add($"{config.receiptTime} : {EndingConfig.Duration(receipt.seconds)}");
-            composed.Add(config.receiptHours);
-            composed.Add(config.receiptNap);
-            composed.Add(config.receiptNight);
-            composed.Add(config.receiptBalance);
-            composed.Add(config.receiptSignature);
-            composed.Add(config.thanks);
-            return composed;
+            string rule = new string('-', Mathf.FloorToInt(Inner / Measure("-")));
+            void Add(string line, float time)
+            {
+                texts.Add(line);
+                seconds.Add(time);
+            }
+
+            Add(config.receiptTitle, after.headSeconds);
+            Add(config.receiptHouse, after.headSeconds);
+            Add(rule, after.ruleSeconds);
+            string[] labels =
+            {
+                config.receiptHand, config.receiptCrew, config.receiptMachine,
+                config.receiptPumps, config.receiptIndustry, config.receiptBroom,
+            };
+            for (int i = 0; i < EndingReceipt.Sources; i++) Add(Row(labels[i], receipt.sources[i]), after.lineSeconds);
+            Add(Row(config.receiptOther, receipt.other), after.lineSeconds);
+            Add(Row(config.receiptEye, receipt.eye), after.lineSeconds);
+            Add(rule, after.ruleSeconds);
+            int totalAt = texts.Count;
+            Add(Row(config.receiptTotal, receipt.total), after.totalSeconds);
+            Add(rule, after.ruleSeconds);
+            Add($"{config.receiptFinds} : {string.Format(config.receiptFindsOf, receipt.finds, receipt.findsTotal)}", after.lineSeconds);
+            Add($"{config.receiptOrders} : {receipt.orders}", after.lineSeconds);
+            Add($"{config.receiptScarabs} : {receipt.scarabs}", after.lineSeconds);
+            Add($"{config.receiptMeteors} : {receipt.meteors}", after.lineSeconds);
+            Add($"{config.receiptTime} : {EndingConfig.Duration(receipt.seconds)}", after.lineSeconds);
+            Add(rule, after.ruleSeconds);
+            Add(config.receiptHours, after.noteSeconds);
+            Add(config.receiptNap, after.noteSeconds);
+            Add(config.receiptNight, after.noteSeconds);
+            Add(config.receiptBalance, after.noteSeconds);
+            Add(config.receiptSignature, after.signSeconds);
+            Add(config.thanks, after.signSeconds);
+            return totalAt;
         }
 
         private static string Row(string label, long grains)
