@@ -35,14 +35,22 @@ namespace VideUnDesert.Host
             return Hold(name, 0f);
         }
 
-        /// <summary>Down for the given seconds (one frame at least), then up for one frame.</summary>
+        /// <summary>
+        /// Down for the given seconds (one frame at least), then up for one frame; "Shift+W" holds
+        /// both keys.
+        /// </summary>
         public static bool Hold(string name, float seconds)
         {
-            ButtonControl button = Button(name);
-            if (button == null) return false;
-            button.Press();
+            var buttons = new List<ButtonControl>();
+            foreach (string part in name.Split('+'))
+            {
+                ButtonControl button = Button(part);
+                if (button == null) return false;
+                buttons.Add(button);
+            }
+            foreach (ButtonControl button in buttons) button.Press();
             Engine.Run(seconds);
-            button.Release();
+            foreach (ButtonControl button in buttons) button.Release();
             Engine.Step();
             return true;
         }
@@ -129,7 +137,7 @@ namespace VideUnDesert.Host
                     Application.Quit();
                     return false;
                 default:
-                    print("Commandes : wait <s>, press <touche>, hold <touche> <s>, mouse <dx> <dy>, click <bouton>, screen, quit");
+                    print("Commandes : wait <s>, press <touche>, hold <touche>[+<touche>] <s>, mouse <dx> <dy>, click <bouton>, screen, quit");
                     break;
             }
             return !Engine.QuitRequested;

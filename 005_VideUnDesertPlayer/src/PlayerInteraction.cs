@@ -52,7 +52,9 @@ namespace VideUnDesert.Player
         {
             float range = Game.Config.player.interactRange;
             Merchant merchant = Merchant.Instance;
-            if (merchant != null && Faces(merchant.transform.position, range)) return InteractionFocus.Merchant;
+            // Marcel: faced from within range, or from his customer's spot whatever the gaze.
+            if (merchant != null && (Faces(merchant.transform.position, range)
+                                     || Faces(merchant.TalkPoint.position, 1.2f))) return InteractionFocus.Merchant;
             Excavator machine = Excavator.Instance;
             if (machine != null && machine.Present && Faces(machine.transform.position, range + machine.Definition.keepOut))
                 return InteractionFocus.Machine;

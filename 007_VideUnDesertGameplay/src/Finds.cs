@@ -2,7 +2,8 @@
  * Lays the finds of the FindsConfig in the sand once the field is ready, drawn from the config's
  * seed so every game has the same ones in the same places. The first nearCount placements lie
  * around the stall, between keepFromStall and nearRadius; the rest spread over the field. A share
- * lies at the surface, the others under the sand, and placements already taken are skipped.
+ * lies at the surface, the others under the sand, and placements already taken are skipped. Lay
+ * also takes the finds that events bring, such as the meteorite.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -62,13 +63,20 @@ namespace VideUnDesert.Gameplay
                     float ground = field.SampleHeight(spot);
                     float under = exposed ? definition.height * 0.2f : definition.height + depth;
                     spot.y = ground - Mathf.Min(under, field.SampleSand(spot));
-                    var find = new GameObject(definition.title).AddComponent<BuriedFind>();
-                    find.transform.SetParent(transform, false);
-                    find.transform.position = spot;
-                    find.Lay(definition, placement);
-                    items.Add(find);
+                    Lay(definition, spot, placement);
                 }
             }
+        }
+
+        /// <summary>Lays one find at a spot; event finds, such as the meteorite, have placement -1.</summary>
+        public BuriedFind Lay(FindDefinition definition, Vector3 spot, int placement)
+        {
+            var find = new GameObject(definition.title).AddComponent<BuriedFind>();
+            find.transform.SetParent(transform, false);
+            find.transform.position = spot;
+            find.Lay(definition, placement);
+            items.Add(find);
+            return find;
         }
     }
 }

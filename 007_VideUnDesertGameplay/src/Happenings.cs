@@ -1,10 +1,11 @@
 /*
  * The unplanned events of EventsConfig, each on its own countdown in GameState once Marcel has
  * reached the level it names. A golden scarab comes out near the player and flees; clicked within
- * reach it is caught, counted, and pays a golden fever and éclats, otherwise it burrows back after
- * its lifetime. A meteorite is announced, falls after meteorWarning and digs a crater in the sand.
- * Nothing new happens once the ending has stopped the site.
+ * reach it is caught for a golden fever and éclats, else it burrows back after its lifetime. A
+ * meteorite falls meteorWarning seconds after it is announced on deep enough sand, digs its crater
+ * and leaves the meteorite find and glass shards (éclats, picked by walking up). Not after the stop.
  */
+using System.Collections.Generic;
 using UnityEngine;
 using VideUnDesert.Player;
 using VideUnDesert.Progression;
@@ -18,6 +19,7 @@ namespace VideUnDesert.Gameplay
         [SerializeField] private Transform player;
         [SerializeField] private PlayerInputReader input;
 
+        private readonly List<GameObject> glass = new List<GameObject>();
         private GameObject scarab;
         private float scarabLife;
         private float fallTimer;
@@ -57,6 +59,7 @@ namespace VideUnDesert.Gameplay
             }
             if (scarab != null) RunScarab(events, dt);
             if (MeteorFalling && (fallTimer -= dt) <= 0f) Land(events);
+            if (player != null) PickGlass(events);
         }
 
         public bool SpawnScarab()
@@ -67,6 +70,7 @@ namespace VideUnDesert.Gameplay
             Vector3 spot = field.ClampInside(Around(player.position, events.scarabNear, events.scarabFar), 2f);
             spot.y = field.SampleHeight(spot);
             scarab = events.scarabPrefab != null ? Instantiate(events.scarabPrefab) : new GameObject("Scarabée doré");
+            scarab.name = "Scarabée doré";
             scarab.transform.position = spot;
             scarabLife = events.scarabLife;
             return true;
@@ -77,12 +81,19 @@ namespace VideUnDesert.Gameplay
             EventsConfig events = Game.Config.events;
             SandField field = SandField.Instance;
             if (MeteorFalling || events == null || player == null || field == null || !field.Ready) return false;
-            Vector3 spot = field.ClampInside(Around(player.position, events.meteorNear, events.meteorFar), events.craterRadius);
-            spot.y = field.SampleHeight(spot);
-            Crater = spot;
-            MeteorFalling = true;
-            fallTimer = events.meteorWarning;
-            return true;
+            // A few draws for a spot whose sand is as deep as the crater's mean depth; none is no room.
+            float depth = events.craterVolume / (Mathf.PI * events.craterRadius * events.craterRadius);
+            for (int i = 0; i < 12; i++)
+            {
+                Vector3 spot = field.ClampInside(Around(player.position, events.meteorNear, events.meteorFar), events.craterRadius);
+                if (field.SampleSand(spot) < depth) continue;
+                spot.y = field.SampleHeight(spot);
+                Crater = spot;
+                MeteorFalling = true;
+                fallTimer = events.meteorWarning;
+                return true;
+            }
+            return false;
         }
 
         private static Vector3 Around(Vector3 center, float near, float far)
@@ -128,10 +139,42 @@ namespace VideUnDesert.Gameplay
             MeteorFalling = false;
             HasCrater = true;
             SandField field = SandField.Instance;
-            if (field != null) field.Remove(Crater, events.craterRadius, events.craterVolume);
+            field.Remove(Crater, events.craterRadius, events.craterVolume);
+            Vector3 floor = Crater;
+            floor.y = field.SampleHeight(floor);
+            Crater = floor;
+            // The meteorite lies in the open at the bottom, an event find with no placement.
+            FindDefinition meteorite = Game.Config.finds != null ? Game.Config.finds.Find(events.meteoriteId) : null;
+            if (meteorite != null && Finds.Instance != null)
+                Finds.Instance.Lay(meteorite, floor - Vector3.up * meteorite.height * 0.2f, -1);
+            for (int i = 0; i < events.glassCount; i++)
+            {
+                Vector2 offset = Random.insideUnitCircle * events.craterRadius * 0.6f;
+                Vector3 at = floor + new Vector3(offset.x, 0f, offset.y);
+                at.y = field.SampleHeight(at);
+                GameObject shard = events.glassPrefab != null ? Instantiate(events.glassPrefab) : new GameObject("Verre");
+                shard.transform.position = at;
+                glass.Add(shard);
+            }
             GameState state = Game.State;
             state.meteors++;
             state.NotifyChanged();
+        }
+
+        /// <summary>The shards within the pick range of the player are picked for their éclats.</summary>
+        private void PickGlass(EventsConfig events)
+        {
+            float reach = Game.Config.finds != null ? Game.Config.finds.pickRange : 2f;
+            for (int i = glass.Count - 1; i >= 0; i--)
+            {
+                Vector3 away = glass[i].transform.position - player.position;
+                away.y = 0f;
+                if (away.magnitude > reach) continue;
+                Destroy(glass[i]);
+                glass.RemoveAt(i);
+                Game.State.eclats += events.glassEclats;
+                Game.State.NotifyChanged();
+            }
         }
     }
 }
