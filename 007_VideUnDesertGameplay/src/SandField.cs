@@ -50,6 +50,9 @@ namespace VideUnDesert.Gameplay
             step = config.worldSize / (size - 1);
             rock = new float[size * size];
             sand = new float[size * size];
+            // Each depth is fixed + scaled × k: the desert's own relief scales to reach the target
+            // volume, while the pit and the pad's skirt keep the heights they blend to.
+            float[] scaled = new float[size * size];
             Vector2 wind = config.windDirection.normalized;
             float seed = config.seed * 17.31f;
             for (int z = 0; z < size; z++)
@@ -63,30 +66,39 @@ namespace VideUnDesert.Gameplay
                                   + Mathf.PerlinNoise(seed + p.x * 0.02f, p.y * 0.02f) * 4f);
                     float dune = config.duneHeight * crest * (0.5f + 0.5f * Mathf.PerlinNoise(p.x * 0.03f, seed + p.y * 0.03f));
                     float floor = rim * (config.baseSandDepth + config.duneHeight);
-                    float surface = floor + (config.baseSandDepth + dune) * (1f - rim);
                     // The jar's pit is left flat at the base depth.
                     float pit = Mathf.InverseLerp(config.jarPadRadius, config.jarPadRadius * 0.7f, Vector2.Distance(p, config.jarCenter));
-                    surface = Mathf.Lerp(surface, config.baseSandDepth, pit);
+                    float fixedPart = pit * (config.baseSandDepth - floor);
+                    float scaledPart = (config.baseSandDepth + dune) * (1f - rim) * (1f - pit);
                     // The pad is bare rock at PadHeight; its skirt blends the sand up to it.
                     float pad = PadDistance(config, p);
                     if (pad <= 0f)
                     {
                         floor = config.PadHeight;
-                        surface = floor;
+                        fixedPart = 0f;
+                        scaledPart = 0f;
                     }
                     else if (pad < config.padSkirt)
                     {
-                        surface = Mathf.Lerp(config.PadHeight, surface, Mathf.SmoothStep(0f, 1f, pad / config.padSkirt));
+                        float t = Mathf.SmoothStep(0f, 1f, pad / config.padSkirt);
+                        fixedPart = Mathf.Lerp(config.PadHeight - floor, fixedPart, t);
+                        scaledPart *= t;
                     }
                     rock[z * size + x] = floor;
-                    sand[z * size + x] = Mathf.Max(0f, surface - floor);
+                    sand[z * size + x] = fixedPart;
+                    scaled[z * size + x] = scaledPart;
                 }
             }
 
-            double total = 0d;
-            for (int i = 0; i < sand.Length; i++) total += sand[i];
-            float scale = total > 0d ? (float)(config.targetVolume / (total * CellArea)) : 0f;
-            for (int i = 0; i < sand.Length; i++) sand[i] *= scale;
+            double fixedTotal = 0d;
+            double scaledTotal = 0d;
+            for (int i = 0; i < sand.Length; i++)
+            {
+                fixedTotal += sand[i];
+                scaledTotal += scaled[i];
+            }
+            float k = scaledTotal > 0d ? (float)((config.targetVolume / CellArea - fixedTotal) / scaledTotal) : 0f;
+            for (int i = 0; i < sand.Length; i++) sand[i] = Mathf.Max(0f, sand[i] + scaled[i] * k);
             Recount();
             Ready = true;
         }

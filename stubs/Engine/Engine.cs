@@ -39,7 +39,8 @@ namespace UnityEngine
                 }
                 objects.RemoveAll(go => !Object.Alive(go));
             }
-            foreach (GameObject go in objects.Concat(prefabs))
+            // Prefabs are assets: they stay loaded for whoever still holds them.
+            foreach (GameObject go in objects)
             {
                 MarkDestroyed(go);
             }
