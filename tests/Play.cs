@@ -8,6 +8,7 @@ using System.IO;
 using UnityEngine;
 using VideUnDesert.Core;
 using VideUnDesert.Host;
+using VideUnDesert.Progression;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -41,6 +42,14 @@ namespace VideUnDesert.Tests
             Engine.Run(0.5f);
             Assert.Equal(SceneNames.Game, UnityEngine.SceneManagement.SceneManager.LoadedScene);
             return data;
+        }
+
+        /// <summary>A new game's state, the menu still shown: the rules without the Game scene.</summary>
+        public static GameState Fresh()
+        {
+            Boot();
+            Game.NewGame();
+            return Game.State;
         }
 
         public static T Find<T>() where T : UnityEngine.Object
