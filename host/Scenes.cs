@@ -67,7 +67,7 @@ namespace VideUnDesert.Host
             HudClock clock = canvas.gameObject.AddComponent<HudClock>();
             Wire(clock, "label", Text(canvas, "Horloge"));
             GameObject bubbleBox = Child(canvas, "Bulle");
-            SpeechBubble bubble = bubbleBox.AddComponent<SpeechBubble>();
+            SpeechBubble bubble = canvas.gameObject.AddComponent<SpeechBubble>();
             Wire(bubble, "box", (RectTransform)bubbleBox.transform);
             Wire(bubble, "text", Text(bubbleBox.transform, "Réplique"));
             GameObject paper = Child(canvas, "Reçu");

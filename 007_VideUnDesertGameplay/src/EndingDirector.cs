@@ -90,6 +90,8 @@ namespace VideUnDesert.Gameplay
         private void Awake()
         {
             Instance = this;
+            // A debug menu left open by a level reload died with the old scene; this one starts shut.
+            DebugState.MenuOpen = false;
         }
 
         private void OnDestroy()
