@@ -56,7 +56,7 @@ namespace VideUnDesert.Host
             new GameObject("Ambiance").AddComponent<SceneAudio>();
             new GameObject("Grand coup de balai").AddComponent<GrandSweep>();
 
-            // The interface: HUD, clock, bubble, receipt and patch notes.
+            // The interface: HUD, clock, bubble, receipt, the ending's hints and patch notes.
             Transform canvas = Canvas("Interface");
             GameObject hudRoot = Child(canvas, "HUD");
             HudController hud = canvas.gameObject.AddComponent<HudController>();
@@ -64,6 +64,7 @@ namespace VideUnDesert.Host
             Wire(hud, "money", Text(hudRoot.transform, "Sous"));
             Wire(hud, "load", Text(hudRoot.transform, "Contenant"));
             Wire(hud, "status", Text(hudRoot.transform, "Statut"));
+            Wire(hud, "toast", Text(hudRoot.transform, "Annonce"));
             HudClock clock = canvas.gameObject.AddComponent<HudClock>();
             Wire(clock, "label", Text(canvas, "Horloge"));
             GameObject bubbleBox = Child(canvas, "Bulle");
@@ -74,6 +75,8 @@ namespace VideUnDesert.Host
             ReceiptPanel receipt = canvas.gameObject.AddComponent<ReceiptPanel>();
             Wire(receipt, "paper", paper);
             Wire(receipt, "text", Text(paper.transform, "Lignes"));
+            Button onward = Button(paper.transform, Progression.Game.Config.ending.receiptPrompt);
+            Wire(receipt, "prompt", onward.gameObject);
             paper.SetActive(false);
             GameObject notesPanel = Child(canvas, "Nouveautés");
             PatchNotesPanel notes = canvas.gameObject.AddComponent<PatchNotesPanel>();
@@ -182,6 +185,8 @@ namespace VideUnDesert.Host
             Wire(director, "feel", feel);
             Wire(director, "bubble", bubble);
             Wire(director, "receipt", receipt);
+            Wire(director, "hint", Text(canvas, "Consigne"));
+            onward.onClick.AddListener(director.Skip);
             new GameObject("Grain héros").AddComponent<HeroGrain>();
             new GameObject("Gros plan").AddComponent<CloseUp>();
             new GameObject("Dernier grain").AddComponent<LastGrainFx>();

@@ -1,8 +1,8 @@
 /*
- * The ending as a player reaches it: the broom and its grand sweep, the sequence of beats with its
- * lines and voices, the receipt, the stage it leaves, replay and rewind, saving while it runs, and
- * the day after with its clock, HUD and sounds; then the sequencer's branches and the receipt's
- * lines.
+ * The ending as a player reaches it: the broom's announcements and its grand sweep, the sequence of
+ * beats with its lines, voices and hints, the receipt, the stage it leaves, replay and rewind,
+ * saving while it runs, and the day after with its clock, HUD, sounds and greetings; then the
+ * sequencer's branches and the receipt's lines.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -51,13 +51,22 @@ namespace VideUnDesert.Tests
         }
 
         [Fact]
-        public void BroomSweepsTheDesertPaysWhatItBanksAndStopsTheSiteOnOneGrain()
+        public void BroomIsAnnouncedBoughtSweepsTheDesertPaysWhatItBanksAndStopsTheSiteOnOneGrain()
         {
             Play.NewGame();
             Assert.DoesNotContain(Tools(), t => t.StartsWith("balai"));
             Menu("Presque fini (95 %)");
             Assert.Contains("balai", Tools());
-            DebugActions.GiveBroom();
+            SpeechBubble bubble = Play.Find<SpeechBubble>();
+            Assert.Contains(Config.broomUnlockToast, Commands.Screen());
+            Assert.Equal(Config.broomUnlockLine, bubble.Line);
+            DebugActions.AddMoney(Config.broom.price);
+            var offers = new List<ShopOffer>();
+            Shop.BuildOffers(offers, OfferKind.Tool);
+            Assert.True(Shop.Buy(offers.Single(o => o.id == Config.broom.id)));
+            Assert.Equal(Config.broomBoughtLine, bubble.Line);
+            Commands.Wait(5f);
+            Assert.Contains(Config.broomHint, Commands.Screen());
             double money = Game.State.money;
             double unsold = Game.Config.economy.totalGrains - 1d - Game.State.soldGrains;
             double sand = SandField.Instance.LiveVolume;
@@ -78,6 +87,7 @@ namespace VideUnDesert.Tests
             Assert.Equal(money + unsold, Game.State.money, 0);
             Assert.Equal(unsold, Game.State.broomGrains);
             Assert.Contains($"{Config.oneGrainText} {Config.waitObjective}", Commands.Screen());
+            Assert.Contains(Config.stopToast, Commands.Screen());
             Play.Clean();
         }
 
@@ -96,13 +106,14 @@ namespace VideUnDesert.Tests
         }
 
         [Fact]
-        public void MarcelStartsTheEndingAndItsBeatsSpeakInOrderUpToTheSeenStage()
+        public void MarcelStartsTheEndingAndItsBeatsSpeakAndPromptInOrderUpToTheSeenStage()
         {
             Play.NewGame();
             Menu("Un grain restant");
             Menu("Aller au marchand");
             Commands.Press("E");
             Assert.True(Director.Running);
+            Assert.Contains(Config.skipHint, Commands.Screen());
             SpeechBubble bubble = Play.Find<SpeechBubble>();
             AudioSource voice = AudioManager.Instance.GetComponentsInChildren<AudioSource>().First(s => s.name == "Parole");
             var beats = new List<string>();
@@ -120,12 +131,17 @@ namespace VideUnDesert.Tests
                     Assert.Equal(0f, Director.HudAlpha);
                 }
                 Assert.Equal(Config.BeatIndex(Director.Beat) > Config.BeatIndex(EndingConfig.Grain) ? 0d : 1d, Game.RemainingGrains);
-                if (Director.PromptShown) Commands.Press("E");
+                if (Director.PromptShown)
+                {
+                    Assert.Contains($"{Config.Beat(Director.Beat).objective}\nE : {Director.PromptText}", Commands.Screen());
+                    Commands.Press("E");
+                }
                 else Engine.Step();
             }
             Assert.Equal(Config.beats.Select(b => b.id), beats);
             Assert.Equal(Config.beats.SelectMany(b => b.lines).Select(l => l.cue + "_1"), voices);
             Assert.Subset(lines, Config.beats.SelectMany(b => b.lines).Select(l => l.text).ToHashSet());
+            Assert.DoesNotContain(lines, Game.Config.merchant.wake.Contains);
             Assert.Equal(EndingState.Seen, EndingState.Stage);
             Assert.Equal(money + Config.lastGrainSous, Game.State.money);
             Assert.True(Director.Input.GameplayEnabled);
@@ -161,6 +177,8 @@ namespace VideUnDesert.Tests
             Commands.Wait(8f);
             Assert.True(receipt.Complete);
             Assert.Equal(receipt.Transcript, Commands.Screen().Single(t => t.StartsWith(Config.receiptTitle + "\n")));
+            Assert.True(Commands.Click(Config.receiptPrompt));
+            Assert.Equal(EndingConfig.Reveil, Director.Beat);
             Commands.Wait(30f);
             Assert.False(Director.Running);
             Assert.False(receipt.Shown);
@@ -169,7 +187,7 @@ namespace VideUnDesert.Tests
         }
 
         [Fact]
-        public void ReplayLeavesTheGameAsItWasAndRewindGoesBackBeforeTheStop()
+        public void ReplayLooksAsBeforeTheGrainLeavesTheGameAsItWasAndRewindGoesBackBeforeTheStop()
         {
             Play.NewGame();
             Assert.StartsWith("La fin n'a pas encore été vue", Menu("Revoir la fin"));
@@ -180,7 +198,17 @@ namespace VideUnDesert.Tests
             GameState state = Game.State;
             var before = (state.money, state.soldGrains, state.removedVolume, state.endClock, state.endSeconds, state.endingStage);
             Assert.True(Director.Replaying);
+            HudClock clock = Play.Find<HudClock>();
+            Commands.Wait(1f);
+            Assert.Contains($"{Config.skipHint}\n{Config.replayQuitHint}", Commands.Screen());
+            Assert.False(clock.Visible);
+            Assert.Null(AudioManager.MusicId);
             Commands.Wait(20f);
+            Assert.Contains(Config.replayQuitHint, Commands.Screen());
+            Assert.Equal(1d, EndingState.ShownRemaining);
+            Director.JumpTo(EndingConfig.Heure);
+            Assert.True(clock.Visible);
+            Assert.Equal(0d, EndingState.ShownRemaining);
             Director.FinishAll();
             Assert.Equal(before, (state.money, state.soldGrains, state.removedVolume, state.endClock, state.endSeconds, state.endingStage));
 
@@ -188,6 +216,7 @@ namespace VideUnDesert.Tests
             Commands.Wait(1f);
             Commands.Press("Escape");
             Assert.False(Director.Running);
+            Assert.True(clock.Visible);
 
             Menu("Revenir avant la fin");
             Assert.Equal(EndingState.Playing, EndingState.Stage);
@@ -212,7 +241,7 @@ namespace VideUnDesert.Tests
         }
 
         [Fact]
-        public void TheDayAfterFlowsFrom1341WithItsClockHudMusicNightAndTide()
+        public void TheDayAfterFlowsFrom1341WithItsClockHudMusicNightTideGreetingsAndSpace()
         {
             Play.NewGame();
             HudClock clock = Play.Find<HudClock>();
@@ -232,6 +261,13 @@ namespace VideUnDesert.Tests
             Assert.Contains(Config.afterHud, status);
             Assert.Contains(Config.afterHudTime.Replace(Config.durationToken, EndingConfig.Duration(EndingState.WorkSeconds)), status);
             Assert.Contains(status, s => Regex.IsMatch(s, @"^Désert vidé\. Il est \d+ h \d\d\.$"));
+            SpeechBubble bubble = Play.Find<SpeechBubble>();
+            Menu("Aller au marchand");
+            Commands.Press("E");
+            Assert.Contains(bubble.Line, Config.afternoonLines.Select(l => $"{Config.dayGreeting} {l}"));
+            float endClock = Game.State.endClock;
+            Commands.Hold("Space", 2f);
+            Assert.True(Game.State.endClock - endClock > 2f * Config.after.fastFactor * 0.9f);
 
             float hour = DayCycle.Instance.Hour;
             Assert.StartsWith("Il est ", Menu("Avancer de 3 heures"));
@@ -241,6 +277,8 @@ namespace VideUnDesert.Tests
             Assert.Null(AudioManager.MusicId);
             Assert.True(Looping(Config.world.nightCue));
             Assert.True(DayCycle.Instance.StarReveal > 0f);
+            Commands.Press("E");
+            Assert.Contains(bubble.Line, Config.eveningLines.Select(l => $"{Config.eveningGreeting} {l}"));
             Play.Clean();
         }
 
@@ -300,7 +338,8 @@ namespace VideUnDesert.Tests
             Assert.Contains($"{Config.receiptFinds} : 2 sur {Config.findsTotal}", lines);
             Assert.Contains($"{Config.receiptOrders} : 3", lines);
             Assert.Contains($"{Config.receiptTime} : 1 h 02", lines);
-            Assert.Equal(new[] { Config.receiptSignature, Config.thanks }, lines.TakeLast(2));
+            Assert.Equal(new[] { Config.receiptSignature, Config.thanks, Config.receiptCreditsTitle }.Concat(Config.credits),
+                lines.TakeLast(3 + Config.credits.Length));
             Assert.True(Director.Receipt.Widest <= Director.Receipt.Inner);
             Play.Clean();
         }

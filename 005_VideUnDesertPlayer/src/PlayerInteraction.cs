@@ -107,6 +107,7 @@ namespace VideUnDesert.Player
                 return;
             }
             Merchant.Instance.SellAll();
+            if (EndingState.Stage == EndingState.Seen && !EndingDirector.Active) Merchant.Instance.Greet();
             if (Marcel.CanLevelUp) Marcel.LevelUp();
         }
     }

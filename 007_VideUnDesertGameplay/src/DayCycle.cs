@@ -2,11 +2,13 @@
  * The hour of the day. Until the ending has been seen the desert is stuck at its stuck hour; after
  * it - or once hours were skipped - time flows: the clock GameState.endClock runs from 13 h 41 and
  * the hour is read from it through DayCycleConfig.HourAtClock, with the ending's day length and
- * night share. The clock holds while the ending's sequence owns the sky. AddHours moves the clock
- * on to the next time that hour comes, ResetToStuck stops it again. The sun's elevation comes from
- * the config curve at the hour, and the stars come out as it sinks.
+ * night share. The clock holds while the ending's sequence owns the sky, and runs the AfterLook's
+ * fastFactor times faster while Space is held. AddHours moves the clock on to the next time that
+ * hour comes, ResetToStuck stops it again. The sun's elevation comes from the config curve at the
+ * hour, and the stars come out as it sinks.
  */
 using UnityEngine;
+using UnityEngine.InputSystem;
 using VideUnDesert.Progression;
 
 namespace VideUnDesert.Gameplay
@@ -53,7 +55,10 @@ namespace VideUnDesert.Gameplay
 
         private void Update()
         {
-            if (Flowing && !Held) Game.State.endClock += Time.deltaTime;
+            if (!Flowing || Held) return;
+            Keyboard keys = Keyboard.current;
+            bool fast = keys != null && keys.spaceKey.isPressed && EndingState.Config != null;
+            Game.State.endClock += Time.deltaTime * (fast ? EndingState.Config.after.fastFactor : 1f);
         }
 
         public void AddHours(float hours)

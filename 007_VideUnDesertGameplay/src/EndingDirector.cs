@@ -3,12 +3,16 @@
  * voice cue and the speech bubble, spaced by the line timings - sets its beat object's Phase to
  * the line's cue, and ends after its seconds, or on E once the prompt of an interactive beat is
  * shown; the receipt beat also waits for the receipt to finish printing. Input is held except in
- * interactive beats, the HUD fades out, and holding Space skipHoldSeconds passes a beat. Once the
- * grain beat is behind, the last grain is delivered; the end applies the ending as seen. A replay
- * runs the same show and leaves the state as it was; Escape leaves it. Stage, Bars, Shot, Card and
- * Lids are stand-ins for the cinematic side, holding the values the ending reports read.
+ * interactive beats, the HUD fades out, and holding Space skipHoldSeconds passes a beat. The hint
+ * line outside the HUD shows the waiting prompt and its objective, the skip hint as a beat begins
+ * and, in a replay, the way out. Once the grain beat is behind, the last grain is delivered; the
+ * end applies the ending as seen. A replay runs the same show and leaves the state as it was,
+ * looking as if one grain were left until the grain beat is behind; Escape leaves it. Stage, Bars,
+ * Shot, Card and Lids are stand-ins for the cinematic side, holding the values the ending reports
+ * read.
  */
 using System.Collections.Generic;
+using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using VideUnDesert.Audio;
@@ -29,6 +33,7 @@ namespace VideUnDesert.Gameplay
         [SerializeField] private CameraFeel feel;
         [SerializeField] private SpeechBubble bubble;
         [SerializeField] private ReceiptPanel receipt;
+        [SerializeField] private TextMeshProUGUI hint;
 
         private readonly Dictionary<string, EndingBeat> scenes = new Dictionary<string, EndingBeat>
         {
@@ -183,6 +188,7 @@ namespace VideUnDesert.Gameplay
             LeaveBeat();
             // The last grain goes into the funnel once the grain beat is behind.
             int grain = EndingState.Config.BeatIndex(EndingConfig.Grain);
+            if (replaying) EndingState.OneGrainLook = next <= grain;
             if (!replaying && !delivered && grain >= 0 && next > grain)
             {
                 EndingState.ApplyLastGrain();
@@ -215,6 +221,7 @@ namespace VideUnDesert.Gameplay
         {
             running = false;
             replaying = false;
+            EndingState.OneGrainLook = false;
             index = -1;
             skipHeld = 0f;
             if (bubble != null) bubble.Hide();
@@ -254,6 +261,11 @@ namespace VideUnDesert.Gameplay
             if (done) Skip();
         }
 
+        private void LateUpdate()
+        {
+            if (hint != null) hint.text = Hint(EndingState.Config);
+        }
+
         private void Speak(EndingConfig config, EndingBeatScript script, EndingLine spoken)
         {
             if (scenes.TryGetValue(script.id, out EndingBeat scene)) scene.Phase = spoken.cue ?? string.Empty;
@@ -264,6 +276,17 @@ namespace VideUnDesert.Gameplay
                 if (bubble != null) bubble.Show(spoken.text, Speaker(spoken.worker), seconds);
             }
             nextLine = clock + seconds + spoken.wait + (spoken.worker ? config.workerLineGap : config.lineGap);
+        }
+
+        /// <summary>The waiting prompt with its objective, the skip hint as a beat begins, the way out of a replay.</summary>
+        private string Hint(EndingConfig config)
+        {
+            if (Script == null || config == null) return string.Empty;
+            var parts = new List<string>();
+            if (PromptShown) parts.Add($"{Script.objective}\nE : {PromptText}");
+            if (clock < config.skipHintSeconds) parts.Add(config.skipHint);
+            if (replaying) parts.Add(config.replayQuitHint);
+            return string.Join("\n", parts);
         }
 
         /// <summary>A worker of the crew for a worker's line, Marcel otherwise.</summary>

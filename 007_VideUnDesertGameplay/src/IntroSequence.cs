@@ -1,7 +1,8 @@
 /*
  * The wake-up of a new game: Marcel says his MerchantScript.wake lines one after the other in his
  * speech bubble, each held for the script's bubble time, and the state then records that the
- * intro was seen, so a loaded game does not play it again. Replay says them again on demand.
+ * intro was seen, so a loaded game does not play it again. Replay says them again on demand. The
+ * lines stop when the ending starts, so they never take its bubble.
  */
 using System.Collections;
 using UnityEngine;
@@ -37,6 +38,7 @@ namespace VideUnDesert.Gameplay
             {
                 foreach (string line in script.wake)
                 {
+                    if (EndingDirector.Active) break;
                     float seconds = Mathf.Max(script.bubbleSeconds, line.Length * script.bubbleSecondsPerLetter);
                     bubble.Show(line, speaker != null ? speaker : transform, seconds);
                     yield return new WaitForSeconds(seconds + gapSeconds);

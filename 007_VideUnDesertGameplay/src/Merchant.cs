@@ -4,7 +4,8 @@
  * and SellLoad are the same till for the crew, the machine, the structures and the relays. The
  * jar beside the stall fills with the share of the desert already emptied: it eases toward it
  * every frame, and RefreshJar can snap it there. TalkPoint is where a customer stands; the funnel
- * is where the last grain goes in.
+ * is where the last grain goes in. Tell puts a line of Marcel's in his bubble: his word when the
+ * broom is bought, whoever buys it, and after the end Greet's greeting for the hour.
  */
 using UnityEngine;
 using VideUnDesert.Progression;
@@ -31,11 +32,13 @@ namespace VideUnDesert.Gameplay
         private void Awake()
         {
             Instance = this;
+            Shop.Bought += Bought;
         }
 
         private void OnDestroy()
         {
             if (Instance == this) Instance = null;
+            Shop.Bought -= Bought;
         }
 
         private void Start()
@@ -100,6 +103,32 @@ namespace VideUnDesert.Gameplay
             string line = lines[Random.Range(0, lines.Length)];
             bubble.Show(line, head != null ? head : transform,
                 Mathf.Max(script.bubbleSeconds, line.Length * script.bubbleSecondsPerLetter));
+        }
+
+        /// <summary>A line of Marcel's in his bubble, held the time to read it.</summary>
+        public void Tell(string line)
+        {
+            MerchantScript script = Game.Config.merchant;
+            if (bubble == null || script == null || string.IsNullOrEmpty(line)) return;
+            bubble.Show(line, head != null ? head : transform,
+                Mathf.Max(script.bubbleSeconds, line.Length * script.bubbleSecondsPerLetter));
+        }
+
+        /// <summary>After the end: good day or good evening as the hour goes, and a line of its band.</summary>
+        public void Greet()
+        {
+            EndingConfig config = EndingState.Config;
+            if (config == null) return;
+            string[] lines = config.Greeting(DayCycle.Instance != null ? DayCycle.Instance.Hour : config.stuckHour);
+            string line = lines == config.morningLines || lines == config.afternoonLines ? config.dayGreeting : config.eveningGreeting;
+            if (lines != null && lines.Length > 0) line += " " + lines[Random.Range(0, lines.Length)];
+            Tell(line);
+        }
+
+        private void Bought(ShopOffer offer)
+        {
+            EndingConfig config = EndingState.Config;
+            if (config != null && config.broom != null && offer.id == config.broom.id) Tell(config.broomBoughtLine);
         }
     }
 }

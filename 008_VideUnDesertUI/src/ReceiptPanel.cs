@@ -2,8 +2,9 @@
  * Marcel's receipt at the end. Show composes its lines from EndingReceipt.From and the EndingConfig
  * receipt labels - the head, where every grain came from down to the one in the eye, the total,
  * the finds, orders, scarabs, meteorites and working time, the notes, the signature and the thanks,
- * with rules between the parts - then prints them one by one after the black and the paper's
- * entrance, each line taking its AfterLook time (head, rule, line, total, note, sign). Phase names
+ * with rules between the parts, then the credits' title and the credits - then prints them one by
+ * one after the black and the paper's entrance, each line taking its AfterLook time (head, rule,
+ * line, total, note, sign, credit gap), and shows the prompt to go on once all are out. Phase names
  * the step, Printed and Lines count the lines, Complete says all are out. The layout figures come
  * from a plain text measure: a character is half the font size wide and a line 1.35 times it high.
  */
@@ -20,6 +21,8 @@ namespace VideUnDesert.UI
     {
         [SerializeField] private GameObject paper;
         [SerializeField] private TextMeshProUGUI text;
+        /// <summary>The receiptPrompt button, shown on the paper once the printing is done.</summary>
+        [SerializeField] private GameObject prompt;
         [SerializeField] private float fontSize = 26f;
         /// <summary>Height of the screen the paper is laid out for, in reference pixels.</summary>
         [SerializeField] private float screenHeight = 1080f;
@@ -76,6 +79,7 @@ namespace VideUnDesert.UI
             Phase = "noir";
             timer = After.blackBefore;
             if (text != null) text.text = string.Empty;
+            if (prompt != null) prompt.SetActive(false);
         }
 
         public void Hide()
@@ -104,6 +108,7 @@ namespace VideUnDesert.UI
             if (!Complete) return;
             Phase = "fini";
             AudioManager.Play(after.tearCue);
+            if (prompt != null) prompt.SetActive(true);
         }
 
         private float Measure(string line)
@@ -154,6 +159,8 @@ namespace VideUnDesert.UI
             Add(config.receiptBalance, after.noteSeconds);
             Add(config.receiptSignature, after.signSeconds);
             Add(config.thanks, after.signSeconds);
+            Add(config.receiptCreditsTitle, after.creditGap);
+            foreach (string credit in config.credits ?? new string[0]) Add(credit, after.creditGap);
             return totalAt;
         }
 
