@@ -100,9 +100,7 @@ namespace VideUnDesert.Gameplay
             bool big = sous > Economy.SousPerMinute() * script.bigSaleFactor;
             string[] lines = big ? script.bigSale : script.sale;
             if (lines == null || lines.Length == 0) return;
-            string line = lines[Random.Range(0, lines.Length)];
-            bubble.Show(line, head != null ? head : transform,
-                Mathf.Max(script.bubbleSeconds, line.Length * script.bubbleSecondsPerLetter));
+            Tell(lines[Random.Range(0, lines.Length)]);
         }
 
         /// <summary>A line of Marcel's in his bubble, held the time to read it.</summary>
