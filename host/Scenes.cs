@@ -82,6 +82,12 @@ namespace VideUnDesert.Host
             Wire(notes, "body", Text(notesPanel.transform, "Texte"));
             Wire(notes, "closeButton", Button(notesPanel.transform, "Fermer"));
             notesPanel.SetActive(false);
+            // Marcel's shop, opened by E at his stall.
+            GameObject shopPanel = Child(canvas, "Boutique");
+            ShopPanel shop = canvas.gameObject.AddComponent<ShopPanel>();
+            Wire(shop, "panel", shopPanel);
+            Wire(shop, "closeButton", Button(shopPanel.transform, "Fermer"));
+            shopPanel.SetActive(false);
 
             // Marcel's stall on the pad, Marcel himself behind it.
             float pad = Progression.Game.Config.sandField.PadHeight;

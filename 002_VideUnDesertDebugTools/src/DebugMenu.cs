@@ -113,8 +113,9 @@ namespace VideUnDesert.DebugTools
             if (keys != null && (keys.pKey.wasPressedThisFrame || keys.f1Key.wasPressedThisFrame))
             {
                 PatchNotesPanel notes = FindAnyObjectByType<PatchNotesPanel>();
-                // Le panneau ne bascule pas tant que les nouveautés sont ouvertes.
-                if (notes == null || !notes.IsOpen) Toggle();
+                ShopPanel shop = FindAnyObjectByType<ShopPanel>();
+                // Le panneau ne bascule pas tant que les nouveautés ou la boutique sont ouvertes.
+                if ((notes == null || !notes.IsOpen) && (shop == null || !shop.IsOpen)) Toggle();
             }
 
             // Une confirmation non honorée se dégonfle toute seule.

@@ -1,14 +1,15 @@
 /*
  * Finds what the player faces within reach each frame - Marcel's stall, the machine, a relay or a
  * find lying in the open - as an InteractionFocus, and acts on it when E is pressed: the machine
- * raises MachineUsed, Marcel buys the load and the finds (and moves up a level when he can, or
- * starts the ending once a single grain is left), a relay buys the load on the spot, and a find is
- * picked up. Suspended, while the player drives, stops all of it.
+ * raises MachineUsed, Marcel buys the load and the finds, moves up a level when he can (saying so)
+ * and opens his shop (or starts the ending once a single grain is left), a relay buys the load on
+ * the spot, and a find is picked up. Suspended, while the player drives, stops all of it.
  */
 using System;
 using UnityEngine;
 using VideUnDesert.Gameplay;
 using VideUnDesert.Progression;
+using VideUnDesert.UI;
 
 namespace VideUnDesert.Player
 {
@@ -107,7 +108,9 @@ namespace VideUnDesert.Player
                 return;
             }
             Merchant.Instance.SellAll();
-            if (Marcel.CanLevelUp) Marcel.LevelUp();
+            if (Marcel.CanLevelUp && Marcel.LevelUp()) Merchant.Instance.Say(Game.Config.marcel.levelUp);
+            ShopPanel shop = FindAnyObjectByType<ShopPanel>();
+            if (shop != null) shop.Open();
         }
     }
 }

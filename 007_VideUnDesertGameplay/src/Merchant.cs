@@ -4,7 +4,7 @@
  * and SellLoad are the same till for the crew, the machine, the structures and the relays. The
  * jar beside the stall fills with the share of the desert already emptied: it eases toward it
  * every frame, and RefreshJar can snap it there. TalkPoint is where a customer stands; the funnel
- * is where the last grain goes in.
+ * is where the last grain goes in. Say puts any of his lines in his bubble.
  */
 using UnityEngine;
 using VideUnDesert.Progression;
@@ -26,6 +26,7 @@ namespace VideUnDesert.Gameplay
         private float jarFill;
 
         public Transform TalkPoint => talkPoint;
+        public bool Speaking => bubble != null && bubble.Visible;
         public Vector3 FunnelPoint => funnel != null ? funnel.position : transform.position;
 
         private void Awake()
@@ -92,12 +93,19 @@ namespace VideUnDesert.Gameplay
         private void Say(double sous)
         {
             MerchantScript script = Game.Config.merchant;
-            if (bubble == null || script == null || Random.value > script.saleChance) return;
+            if (script == null || Random.value > script.saleChance) return;
             // A sale worth more than bigSaleFactor times a minute of income gets the excited lines.
             bool big = sous > Economy.SousPerMinute() * script.bigSaleFactor;
-            string[] lines = big ? script.bigSale : script.sale;
-            if (lines == null || lines.Length == 0) return;
+            Say(big ? script.bigSale : script.sale);
+        }
+
+        /// <summary>Marcel says one of the lines, at random; a name goes into its {0}.</summary>
+        public void Say(string[] lines, string name = null)
+        {
+            MerchantScript script = Game.Config.merchant;
+            if (bubble == null || script == null || lines == null || lines.Length == 0) return;
             string line = lines[Random.Range(0, lines.Length)];
+            if (name != null) line = string.Format(line, name);
             bubble.Show(line, head != null ? head : transform,
                 Mathf.Max(script.bubbleSeconds, line.Length * script.bubbleSecondsPerLetter));
         }

@@ -68,7 +68,7 @@ namespace VideUnDesert.UI
         }
 
         /// <summary>Gives the controls to the game (true) or to the panel (false).</summary>
-        private static void Hand(bool toGame)
+        internal static void Hand(bool toGame)
         {
             PlayerInputReader reader = FindAnyObjectByType<PlayerInputReader>();
             PlayerLook look = FindAnyObjectByType<PlayerLook>();
