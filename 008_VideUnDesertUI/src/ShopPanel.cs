@@ -103,16 +103,18 @@ namespace VideUnDesert.UI
             Shop.BuildOffers(offers, tab.kind);
             foreach (ShopOffer offer in offers)
             {
-                string note = offer.owned ? " — possédé" : offer.locked ? " — " + (offer.lockedNote ?? "verrouillé") : string.Empty;
-                Row(offer.title, $"{offer.title} — {NumberFormat.Short(offer.price)} sous{note}", () => Buy(offer))
+                string note = offer.owned ? " — possédé"
+                            : offer.locked ? " — " + (offer.lockedNote ?? "verrouillé") : string.Empty;
+                Row(offer.title, $"{offer.title} — {NumberFormat.Short(offer.price)} sous{note}", () => Deal(Shop.Buy(in offer)))
                     .interactable = !offer.owned && !offer.locked;
-                Line(offer.boost > 1d ? $"{offer.description} {offer.detail} (x {NumberFormat.Short(offer.boost)})" : $"{offer.description} {offer.detail}");
+                string boost = offer.boost > 1d ? $" (x {NumberFormat.Short(offer.boost)})" : string.Empty;
+                Line($"{offer.description} {offer.detail}{boost}");
             }
         }
 
-        private void Buy(ShopOffer offer)
+        /// <summary>Marcel thanks and the tab is rebuilt, or he refuses for want of money.</summary>
+        private void Deal(bool bought)
         {
-            bool bought = Shop.Buy(in offer);
             Say(bought ? Game.Config.merchant.purchase : Game.Config.merchant.tooDear);
             if (bought) Show(tab);
         }
@@ -124,8 +126,10 @@ namespace VideUnDesert.UI
             Line($"Marcel, niveau {Marcel.Level} : {Marcel.Current?.title}");
             if (next != null)
             {
-                Line($"Niveau {Marcel.Level + 1}, {next.title} : {Marcel.Criteria(next)} critères, {NumberFormat.Percent(Marcel.Progress(next))}");
-                if (next.liters > 0) Line($"Sable vendu : {NumberFormat.Liters(Marcel.SoldLiters)} / {NumberFormat.Liters(next.liters)}");
+                Line($"Niveau {Marcel.Level + 1}, {next.title} : {Marcel.Criteria(next)} critères, "
+                     + NumberFormat.Percent(Marcel.Progress(next)));
+                if (next.liters > 0)
+                    Line($"Sable vendu : {NumberFormat.Liters(Marcel.SoldLiters)} / {NumberFormat.Liters(next.liters)}");
                 if (next.orders > 0) Line($"Commandes honorées : {state.ordersDone} / {next.orders}");
                 if (next.finds > 0) Line($"Trouvailles rendues : {state.delivered.Count} / {next.finds}");
                 if (next.research > 0) Line($"Inventions : {state.research.Count} / {next.research}");
@@ -159,12 +163,8 @@ namespace VideUnDesert.UI
                             : status == ResearchStatus.Available ? "disponible"
                             : status == ResearchStatus.NeedsLevel ? $"niveau {node.level} de Marcel"
                             : $"après {Game.Config.research.Find(node.parent)?.title}";
-                Row(node.title, $"{node.title} — {node.cost} éclats — {note}", () =>
-                {
-                    bool bought = Research.Buy(node);
-                    Say(bought ? Game.Config.merchant.purchase : Game.Config.merchant.tooDear);
-                    if (bought) Show(tab);
-                }).interactable = status == ResearchStatus.Available;
+                Row(node.title, $"{node.title} — {node.cost} éclats — {note}", () => Deal(Research.Buy(node)))
+                    .interactable = status == ResearchStatus.Available;
                 Line(node.effect);
             }
         }
