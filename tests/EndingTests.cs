@@ -265,6 +265,7 @@ namespace VideUnDesert.Tests
             Menu("Aller au marchand");
             Commands.Press("E");
             Assert.Contains(bubble.Line, Config.afternoonLines.Select(l => $"{Config.dayGreeting} {l}"));
+            Commands.Press("Escape");
             float endClock = Game.State.endClock;
             Commands.Hold("Space", 2f);
             Assert.True(Game.State.endClock - endClock > 2f * Config.after.fastFactor * 0.9f);

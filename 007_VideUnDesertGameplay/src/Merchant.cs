@@ -4,8 +4,9 @@
  * and SellLoad are the same till for the crew, the machine, the structures and the relays. The
  * jar beside the stall fills with the share of the desert already emptied: it eases toward it
  * every frame, and RefreshJar can snap it there. TalkPoint is where a customer stands; the funnel
- * is where the last grain goes in. Tell puts a line of Marcel's in his bubble: his word when the
- * broom is bought, whoever buys it, and after the end Greet's greeting for the hour.
+ * is where the last grain goes in. Say puts one of his lines in his bubble, Tell a given one: his
+ * word on each purchase (his own for the broom), whoever buys, and after the end Greet's greeting
+ * for the hour.
  */
 using UnityEngine;
 using VideUnDesert.Progression;
@@ -27,6 +28,7 @@ namespace VideUnDesert.Gameplay
         private float jarFill;
 
         public Transform TalkPoint => talkPoint;
+        public bool Speaking => bubble != null && bubble.Visible;
         public Vector3 FunnelPoint => funnel != null ? funnel.position : transform.position;
 
         private void Awake()
@@ -95,12 +97,18 @@ namespace VideUnDesert.Gameplay
         private void Say(double sous)
         {
             MerchantScript script = Game.Config.merchant;
-            if (bubble == null || script == null || Random.value > script.saleChance) return;
+            if (script == null || Random.value > script.saleChance) return;
             // A sale worth more than bigSaleFactor times a minute of income gets the excited lines.
             bool big = sous > Economy.SousPerMinute() * script.bigSaleFactor;
-            string[] lines = big ? script.bigSale : script.sale;
+            Say(big ? script.bigSale : script.sale);
+        }
+
+        /// <summary>Marcel says one of the lines, at random; a name goes into its {0}.</summary>
+        public void Say(string[] lines, string name = null)
+        {
             if (lines == null || lines.Length == 0) return;
-            Tell(lines[Random.Range(0, lines.Length)]);
+            string line = lines[Random.Range(0, lines.Length)];
+            Tell(name != null ? string.Format(line, name) : line);
         }
 
         /// <summary>A line of Marcel's in his bubble, held the time to read it.</summary>
@@ -127,6 +135,7 @@ namespace VideUnDesert.Gameplay
         {
             EndingConfig config = EndingState.Config;
             if (config != null && config.broom != null && offer.id == config.broom.id) Tell(config.broomBoughtLine);
+            else Say(Game.Config.merchant.purchase);
         }
     }
 }
