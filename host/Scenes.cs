@@ -51,7 +51,7 @@ namespace VideUnDesert.Host
 
             new GameObject("Champ de sable").AddComponent<SandField>();
             new GameObject("Direction").AddComponent<GameDirector>();
-            new GameObject("Trouvailles").AddComponent<Finds>();
+            Finds finds = new GameObject("Trouvailles").AddComponent<Finds>();
             new GameObject("Cycle du jour").AddComponent<DayCycle>();
             new GameObject("Ambiance").AddComponent<SceneAudio>();
             new GameObject("Grand coup de balai").AddComponent<GrandSweep>();
@@ -168,6 +168,7 @@ namespace VideUnDesert.Host
             Happenings happenings = new GameObject("Imprévus").AddComponent<Happenings>();
             Wire(happenings, "player", body.transform);
             Wire(happenings, "input", input);
+            Wire(finds, "player", body.transform);
             AutoSave save = new GameObject("Sauvegarde").AddComponent<AutoSave>();
             Wire(save, "player", look);
             IntroSequence intro = new GameObject("Réveil").AddComponent<IntroSequence>();

@@ -119,11 +119,12 @@ namespace VideUnDesert.DebugTools
             // Reference to the live state before NewGame or Replace swaps it out; every kept value
             // is read from it.
             GameState keep = Game.State;
+            System.Action atBlack;
             if (everything)
             {
                 // NewGame builds the starting state, so money, unlocks and progress go with the
                 // desert.
-                Game.NewGame();
+                atBlack = Game.NewGame;
             }
             else
             {
@@ -186,7 +187,7 @@ namespace VideUnDesert.DebugTools
                 // are copied, so the copy cannot put back whatever it changes.
                 EndingState.DropBroom(fresh);
                 // Replace makes the fresh state the live one before the scene reload reads it.
-                Game.Replace(fresh);
+                atBlack = () => Game.Replace(fresh);
             }
             // Time scale survives a scene load in Unity, and SetTimeScale may have left it
             // anywhere from 0 to 20, so it is put back to normal before the reload.
@@ -196,8 +197,9 @@ namespace VideUnDesert.DebugTools
             SaveGame.Delete();
             SaveGame.ContinueRequested = false;
             SaveGame.Suppressed = true;
-            // The scene load comes last, after every flag and the new state are in place.
-            ScreenFade.Load("Game");
+            // The scene load comes last, after every flag; the new state goes live at the black of
+            // the fade, once the old scene has stopped, so nothing it makes reaches the new state.
+            ScreenFade.Load("Game", atBlack);
         }
 
         /// <summary>
@@ -278,9 +280,9 @@ namespace VideUnDesert.DebugTools
             {
                 if (!order.done)
                 {
-                    // counts back the delta so far, so the reward reads as the full load
-                    order.start -= order.target;
-                    // With target 50 and start 120, start becomes 70 and best 50.
+                    // counts back the delta so far and one more, so rounding cannot leave it short
+                    order.start -= order.target + 1;
+                    // With target 50 and start 120, start becomes 69 and best 50.
                     order.best = order.target;
                     done++;
                 }

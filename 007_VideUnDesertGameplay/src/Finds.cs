@@ -3,10 +3,12 @@
  * seed so every game has the same ones in the same places. The first nearCount placements lie
  * around the stall, between keepFromStall and nearRadius; the rest spread over the field. A share
  * lies at the surface, the others under the sand, and placements already taken are skipped. Lay
- * also takes the finds that events bring, such as the meteorite.
+ * also takes the finds that events bring, such as the meteorite. Once owned, the detector sings
+ * (the detecteur loop) while the player is within detectorRange of a find not yet taken.
  */
 using System.Collections.Generic;
 using UnityEngine;
+using VideUnDesert.Audio;
 using VideUnDesert.Progression;
 
 namespace VideUnDesert.Gameplay
@@ -14,6 +16,8 @@ namespace VideUnDesert.Gameplay
     public sealed class Finds : MonoBehaviour
     {
         public static Finds Instance { get; private set; }
+
+        [SerializeField] private Transform player;
 
         private readonly List<BuriedFind> items = new List<BuriedFind>();
         private bool laid;
@@ -28,11 +32,13 @@ namespace VideUnDesert.Gameplay
         private void OnDestroy()
         {
             if (Instance == this) Instance = null;
+            AudioManager.SetLoop("detecteur", false);
         }
 
         private void Update()
         {
             SandField field = SandField.Instance;
+            AudioManager.SetLoop("detecteur", Bonus.Count(Stat.Detector) > 0 && Near());
             if (laid || field == null || !field.Ready) return;
             laid = true;
             FindsConfig config = Game.Config.finds;
@@ -66,6 +72,16 @@ namespace VideUnDesert.Gameplay
                     Lay(definition, spot, placement);
                 }
             }
+        }
+
+        /// <summary>Whether a find not yet taken lies within the detector's range of the player.</summary>
+        private bool Near()
+        {
+            FindsConfig config = Game.Config.finds;
+            if (player == null || config == null) return false;
+            foreach (BuriedFind find in items)
+                if (!find.Taken && Vector3.Distance(find.transform.position, player.position) <= config.detectorRange) return true;
+            return false;
         }
 
         /// <summary>Lays one find at a spot; event finds, such as the meteorite, have placement -1.</summary>

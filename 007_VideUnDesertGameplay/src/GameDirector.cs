@@ -74,7 +74,7 @@ namespace VideUnDesert.Gameplay
             {
                 Vector3 stall = Merchant.Instance != null ? Merchant.Instance.FunnelPoint : Vector3.zero;
                 float walk = Vector3.Distance(new Vector3(state.flagX, 0f, state.flagZ), new Vector3(stall.x, 0f, stall.z));
-                liters += state.workers * crew.LitersPerSecond(walk) * Bonus.Get(Stat.Crew);
+                liters += state.workers * crew.LitersPerSecond(walk) * Bonus.Get(Stat.Crew) * Bonus.Get(Stat.CrewSpeed);
             }
             StructuresConfig set = Game.Config.structures;
             if (set != null)

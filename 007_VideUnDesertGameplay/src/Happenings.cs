@@ -48,12 +48,12 @@ namespace VideUnDesert.Gameplay
             {
                 if (Marcel.Level >= events.scarabLevel && scarab == null && (state.scarabTimer -= dt) <= 0f)
                 {
-                    state.scarabTimer = Random.Range(events.scarabMin, events.scarabMax);
+                    state.scarabTimer = Random.Range(events.scarabMin, events.scarabMax) / Bonus.Get(Stat.ScarabRate);
                     SpawnScarab();
                 }
                 if (Marcel.Level >= events.meteorLevel && !MeteorFalling && (state.meteorTimer -= dt) <= 0f)
                 {
-                    state.meteorTimer = Random.Range(events.meteorMin, events.meteorMax);
+                    state.meteorTimer = Random.Range(events.meteorMin, events.meteorMax) / Bonus.Get(Stat.MeteorRate);
                     StartMeteor();
                 }
             }
@@ -90,6 +90,7 @@ namespace VideUnDesert.Gameplay
                 spot.y = field.SampleHeight(spot);
                 Crater = spot;
                 MeteorFalling = true;
+                HasCrater = true;
                 fallTimer = events.meteorWarning;
                 return true;
             }
@@ -137,7 +138,6 @@ namespace VideUnDesert.Gameplay
         private void Land(EventsConfig events)
         {
             MeteorFalling = false;
-            HasCrater = true;
             SandField field = SandField.Instance;
             field.Remove(Crater, events.craterRadius, events.craterVolume);
             Vector3 floor = Crater;

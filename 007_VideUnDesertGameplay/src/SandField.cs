@@ -213,7 +213,8 @@ namespace VideUnDesert.Gameplay
         public float Remove(Vector3 center, float radius, float amount)
         {
             if (!Ready || amount <= 0f) return 0f;
-            radius = Mathf.Max(radius, step);
+            // Wider than a cell's diagonal, so every cell a sample reads around center is reached.
+            radius = Mathf.Max(radius, step * 1.5f);
             int x0 = Mathf.Max(0, Mathf.FloorToInt((center.x - radius + half) / step));
             int x1 = Mathf.Min(size - 1, Mathf.CeilToInt((center.x + radius + half) / step));
             int z0 = Mathf.Max(0, Mathf.FloorToInt((center.z - radius + half) / step));

@@ -1,9 +1,9 @@
 /*
  * One hired worker, digging where he stands by the flag. While the site runs he moves sand at the
  * crew rate - CrewConfig.LitersPerSecond for the walk from the flag to the stall, times the Crew
- * bonus - from the sand into his barrow; a full barrow (loadLiters) is delivered into crewGrains
- * and sold. When his spot runs dry he moves to sand within searchRadius of the flag. His speech
- * bubble hangs from BubbleAnchor.
+ * and CrewSpeed bonuses - from the sand into his barrow; a full barrow (loadLiters) is delivered
+ * into crewGrains and sold. When his spot runs dry he moves to sand within searchRadius of the
+ * flag. His speech bubble hangs from BubbleAnchor.
  */
 using UnityEngine;
 using VideUnDesert.Progression;
@@ -34,7 +34,7 @@ namespace VideUnDesert.Gameplay
             Vector3 flag = new Vector3(state.flagX, 0f, state.flagZ);
             Vector3 stall = Merchant.Instance != null ? Merchant.Instance.FunnelPoint : Vector3.zero;
             stall.y = 0f;
-            float wanted = config.LitersPerSecond(Vector3.Distance(flag, stall)) * Bonus.Get(Stat.Crew) * Time.deltaTime * 0.001f;
+            float wanted = config.LitersPerSecond(Vector3.Distance(flag, stall)) * Bonus.Get(Stat.Crew) * Bonus.Get(Stat.CrewSpeed) * Time.deltaTime * 0.001f;
             float taken = field.Remove(transform.position, config.digRadius, wanted);
             if (taken < wanted * 0.5f)
             {

@@ -1,7 +1,8 @@
 /*
  * Changes scene for any caller behind a black veil: Load darkens the screen over a short fade,
- * hands the scene's name to the SceneManager, then lifts the veil over the new scene. The veil is
- * its own overlay canvas, kept across the load; a load asked for during a fade is ignored.
+ * runs the caller's atBlack after the old scene's last Update, hands the scene's name to the
+ * SceneManager, then lifts the veil over the new scene. The veil is its own overlay canvas, kept
+ * across the load; a load asked for during a fade is ignored.
  */
 using System.Collections;
 using UnityEngine;
@@ -17,7 +18,7 @@ namespace VideUnDesert.UI
         private static ScreenFade current;
         private Image veil;
 
-        public static void Load(string scene)
+        public static void Load(string scene, System.Action atBlack = null)
         {
             if (current != null) return;
             var go = new GameObject("Fondu", typeof(RectTransform));
@@ -28,7 +29,7 @@ namespace VideUnDesert.UI
             current = go.AddComponent<ScreenFade>();
             current.veil = go.AddComponent<Image>();
             current.veil.color = Color.clear;
-            current.StartCoroutine(current.Fade(scene));
+            current.StartCoroutine(current.Fade(scene, atBlack));
         }
 
         private void OnDestroy()
@@ -36,7 +37,7 @@ namespace VideUnDesert.UI
             if (current == this) current = null;
         }
 
-        private IEnumerator Fade(string scene)
+        private IEnumerator Fade(string scene, System.Action atBlack)
         {
             // Unscaled time: the fade runs the same whatever the time scale.
             for (float t = 0f; t < FadeSeconds; t += Time.unscaledDeltaTime)
@@ -45,6 +46,7 @@ namespace VideUnDesert.UI
                 yield return null;
             }
             veil.color = Color.black;
+            atBlack?.Invoke();
             SceneManager.LoadScene(scene);
             yield return null;
             for (float t = FadeSeconds; t > 0f; t -= Time.unscaledDeltaTime)
