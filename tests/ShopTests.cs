@@ -161,6 +161,7 @@ namespace VideUnDesert.Tests
             GameState state = AtMarcel(s => { s.money = 1d; DebugActions.NearlyDone(); });
             Assert.True(Commands.Click("Le balai"));
             Assert.Equal(Game.Config.ending.broom.id, state.toolId);
+            Assert.Equal(Game.Config.ending.broomBoughtLine, Play.Find<SpeechBubble>().Line);
             Commands.Press("Escape");
             Commands.Hold("Clic", Game.Config.ending.sweepHoldSeconds + 0.5f);
             Commands.Wait(Game.Config.ending.sweepSeconds + 3f);
