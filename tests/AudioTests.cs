@@ -30,29 +30,27 @@ namespace VideUnDesert.Tests
             AudioManager manager = AudioManager.Instance;
             Assert.Equal(17, manager.GetComponentsInChildren<AudioSource>().Length);
             AudioManager.Play("vente");
-            AudioManager.PlayAt("saut", new Vector3(1f, 2f, 3f), 0.5f);
+            AudioManager.PlayAt("eclats", new Vector3(1f, 2f, 3f), 0.5f);
             AudioManager.Play("inconnu");
-            AudioSource vente = Named("Voix 1"), saut = Named("Voix 2");
-            Assert.Equal(("vente_1", 0f, "saut_1", 1f), (vente.clip.name, vente.spatialBlend, saut.clip.name, saut.spatialBlend));
+            AudioSource vente = Named("Voix 1"), eclats = Named("Voix 2");
+            Assert.Equal(("vente_1", 0f, "eclats_1", 1f), (vente.clip.name, vente.spatialBlend, eclats.clip.name, eclats.spatialBlend));
             Assert.Equal(0.9f, vente.volume, 4);
-            Assert.Equal(0.315f, saut.volume, 4);
-            Assert.Equal(new Vector3(1f, 2f, 3f), saut.transform.position);
+            Assert.Equal(0.36f, eclats.volume, 4);
+            Assert.Equal(new Vector3(1f, 2f, 3f), eclats.transform.position);
             Assert.False(Named("Voix 3").isPlaying);
             // Thirteen steps: slots 3 to 14, then the oldest slot is cut; no step repeats the one before.
             var steps = new List<string>();
             for (int i = 0; i < 13; i++)
             {
-                AudioManager.Play("pas");
+                AudioManager.Play("pas_marcel");
                 AudioSource step = Named("Voix " + ((i + 2) % 14 + 1));
                 steps.Add(step.clip.name);
                 Assert.InRange(step.pitch, 0.94f, 1.06f);
             }
-            Assert.StartsWith("pas_", Named("Voix 1").clip.name);
+            Assert.StartsWith("pas_marcel_", Named("Voix 1").clip.name);
             Assert.DoesNotContain(steps.Zip(steps.Skip(1)), pair => pair.First == pair.Second);
-            Assert.Equal((1.5f, 3, "marcel_voix_2"), (AudioManager.PlayVoice("marcel_voix", 1), AudioManager.VoiceCount("marcel_voix"), Named("Parole").clip.name));
-            float length = AudioManager.PlayVoice("ouvrier_voix");
-            Assert.StartsWith("ouvrier_voix_", Named("Parole").clip.name);
-            Assert.Equal(length, Named("Parole").clip.length);
+            float length = AudioManager.PlayVoice("reveil_bonjour");
+            Assert.Equal((2.2f, "reveil_bonjour_1", 2.2f), (length, Named("Parole").clip.name, Named("Parole").clip.length));
             Assert.Equal(0f, AudioManager.PlayVoice("inconnu"));
             Engine.Run(length + 0.1f);
             Assert.False(AudioManager.VoicePlaying);
@@ -66,17 +64,17 @@ namespace VideUnDesert.Tests
         public void MusicCrossfadesLoopsRampAndChannelVolumesApply()
         {
             Play.Boot();
-            AudioManager.PlayMusic("musique");
+            AudioManager.PlayMusic("apres");
             Engine.Run(0.1f);
             AudioManager.PlayMusic("berceuse", 2f);
             AudioManager.PlayMusic("inconnu", 2f);
             Engine.Run(1f);
             // Halfway through: the old track at half of 0.8 × 0.55, the new one at half of 0.9 × 0.55.
             Assert.Equal("berceuse", AudioManager.MusicId);
-            Assert.Equal(0.22f, Playing("musique_1").volume, 4);
+            Assert.Equal(0.22f, Playing("apres_1").volume, 4);
             Assert.Equal(0.2475f, Playing("berceuse_1").volume, 4);
             Engine.Run(1.1f);
-            Assert.Null(Playing("musique_1"));
+            Assert.Null(Playing("apres_1"));
             AudioManager.Instance.SetVolume(AudioChannel.Music, 0.2f);
             AudioManager.Instance.SetVolume(AudioChannel.Voice, 2f);
             Engine.Step();
@@ -86,19 +84,19 @@ namespace VideUnDesert.Tests
             Engine.Run(1.1f);
             Assert.Null(AudioManager.MusicId);
             Assert.Null(Playing("berceuse_1"));
-            // Loops ramp to volume × cue × ambience gain: 0.5 × 0.6 × 0.8 for the wind.
-            AudioManager.SetLoop("vent", true, 0.5f);
+            // Loops ramp to volume × cue × ambience gain: 0.5 × 0.8 × 0.8 for the night.
+            AudioManager.SetLoop("nuit", true, 0.5f);
             AudioManager.SetLoop("maree", false);
             Engine.Run(0.1f);
-            AudioSource vent = Named("Boucle vent");
-            Assert.Equal(0.24f, vent.volume, 4);
-            Assert.Equal((true, 20f), (vent.isPlaying, AudioManager.LoopLength("vent")));
+            AudioSource nuit = Named("Boucle nuit");
+            Assert.Equal(0.32f, nuit.volume, 4);
+            Assert.Equal((true, 24f), (nuit.isPlaying, AudioManager.LoopLength("nuit")));
             Assert.DoesNotContain(AudioManager.Instance.GetComponentsInChildren<AudioSource>(), a => a.name == "Boucle maree");
             AudioManager.StopLoops();
             Engine.Run(0.2f);
-            Assert.Equal((0f, false), (vent.volume, vent.isPlaying));
-            AudioManager.SetLoop("vent", true);
-            Assert.True(vent.isPlaying);
+            Assert.Equal((0f, false), (nuit.volume, nuit.isPlaying));
+            AudioManager.SetLoop("nuit", true);
+            Assert.True(nuit.isPlaying);
         }
     }
 }

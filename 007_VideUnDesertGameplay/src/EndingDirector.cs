@@ -104,14 +104,6 @@ namespace VideUnDesert.Gameplay
             if (Instance == this) Instance = null;
         }
 
-        private void Start()
-        {
-            if (motor == null) motor = FindAnyObjectByType<PlayerMotor>();
-            if (look == null) look = FindAnyObjectByType<PlayerLook>();
-            if (input == null) input = FindAnyObjectByType<PlayerInputReader>();
-            if (feel == null) feel = FindAnyObjectByType<CameraFeel>();
-        }
-
         /// <summary>The beat object of the given type; every beat of the ending has one.</summary>
         public T Scene<T>() where T : EndingBeat
         {

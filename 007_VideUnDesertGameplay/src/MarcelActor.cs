@@ -3,7 +3,7 @@
  * the player, shows the tweezers and hands over the last grain. It holds the values the ending
  * reports read, at rest - at home, not taken, not moving - with his home position from Awake, his
  * head 1.7 m above his feet and his hand point. His GameObject carries a MerchantHead and an
- * Animator child; Awake adds them, and the hand, when the scene did not.
+ * Animator child.
  */
 using UnityEngine;
 
@@ -27,19 +27,6 @@ namespace VideUnDesert.Gameplay
         {
             Instance = this;
             HomePosition = transform.position;
-            if (GetComponent<MerchantHead>() == null) gameObject.AddComponent<MerchantHead>();
-            if (GetComponentInChildren<Animator>() == null)
-            {
-                GameObject model = new GameObject("Modèle");
-                model.transform.SetParent(transform, false);
-                model.AddComponent<Animator>();
-            }
-            if (hand == null)
-            {
-                hand = new GameObject("Main").transform;
-                hand.SetParent(transform, false);
-                hand.localPosition = new Vector3(0.3f, 1.1f, 0.3f);
-            }
         }
 
         private void OnDestroy()
