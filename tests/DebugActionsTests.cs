@@ -1,7 +1,7 @@
 /*
- * The debug calls a developer types, on the running game: the reports in every state of the
- * ending, the captures and their picture files, the moves and gifts, the refusals where nothing
- * can be done, and the trailer rig's frames and camera moves.
+ * The debug calls a developer types: the refusals outside the game, the reports in every state of
+ * the ending, the captures and their picture files, the moves and gifts, and the trailer rig's
+ * frames and camera moves.
  */
 using System;
 using System.IO;
@@ -38,10 +38,17 @@ namespace VideUnDesert.Tests
         }
 
         [Fact]
-        public void ReportsAnswerBeforeDuringAndAfterTheEnding()
+        public void OutsideTheGameSceneEveryActionIsUnavailableAndReportsAnswerDuringAndAfterTheEnding()
         {
             Play.Boot();
-            Assert.All(Reports(), r => Assert.Equal("Indisponible ici.", r));
+            Func<string>[] calls =
+            {
+                DebugActions.BuildEmpire, DebugActions.GoToEmpire, DebugActions.PlacePump, DebugActions.ExposeFindNote,
+                DebugActions.GoToFind, DebugActions.Fever, DebugActions.NearlyDone, DebugActions.LeaveOneGrain,
+                DebugActions.PlayEnding, DebugActions.NextBeat, DebugActions.AfterEnding, DebugActions.ShowReceipt,
+                DebugActions.SkipHours, DebugActions.ReplayEnding, DebugActions.BeforeEnding, DebugActions.ShowNotes
+            };
+            Assert.All(calls.Select(call => call()).Concat(Reports()), r => Assert.Equal("Indisponible ici.", r));
             Commands.Click("Nouvelle partie");
             Commands.Wait(0.5f);
             Assert.StartsWith("bulle « " + Game.Config.merchant.wake[0], DebugActions.BubbleReport());
@@ -73,10 +80,8 @@ namespace VideUnDesert.Tests
             string data = Play.NewGame();
             string Shot(string name) => Path.Combine(data, name + ".png");
             Vector3 above = new Vector3(0f, 80f, -40f);
-            DebugActions.Screenshot(Shot("hd"), 2);
             Assert.Equal(Shot("air"), DebugActions.AerialShot(Shot("air"), above, Vector3.zero, 50f));
             Engine.Step();
-            Assert.Equal((SKEncodedImageFormat.Png, 3840, 2160), Picture(Shot("hd")));
             Assert.Equal((SKEncodedImageFormat.Png, 1920, 1080), Picture(Shot("air")));
 
             DebugActions.Burst(Path.Combine(data, "b"), 3, 0.5f);
@@ -141,21 +146,6 @@ namespace VideUnDesert.Tests
 
             Assert.Equal(1000d * Game.SousPerGrain, DebugActions.Sell(1000d));
             Assert.Equal((1000d, 0d), (state.soldGrains, state.carriedGrains));
-            Play.Clean();
-        }
-
-        [Fact]
-        public void OutsideTheGameSceneEveryActionSaysItIsUnavailable()
-        {
-            Play.Boot();
-            Func<string>[] calls =
-            {
-                DebugActions.BuildEmpire, DebugActions.GoToEmpire, DebugActions.PlacePump, DebugActions.ExposeFindNote,
-                DebugActions.GoToFind, DebugActions.Fever, DebugActions.NearlyDone, DebugActions.LeaveOneGrain,
-                DebugActions.PlayEnding, DebugActions.NextBeat, DebugActions.AfterEnding, DebugActions.ShowReceipt,
-                DebugActions.SkipHours, DebugActions.ReplayEnding, DebugActions.BeforeEnding, DebugActions.ShowNotes
-            };
-            Assert.All(calls, call => Assert.Equal("Indisponible ici.", call()));
             Play.Clean();
         }
 

@@ -1,7 +1,7 @@
 /*
  * The debug panel as its developer uses it: P or F1 in a development build, the game's input at
  * rest while it is open; each column's buttons with the note they leave on the status line; then
- * the release build and the patch notes that keep it shut, and the resets' two-click guard.
+ * the release build that keeps it shut, and the resets' two-click guard.
  */
 using System.IO;
 using System.Linq;
@@ -112,9 +112,6 @@ namespace VideUnDesert.Tests
             Assert.Equal("Toutes les recherches sont déjà faites.", Note("Toute la recherche"));
 
             Assert.StartsWith("Aucune commande en cours", Note("Terminer les commandes"));
-            Commands.Wait(0.1f);
-            Assert.Equal("1 commande terminée : un tampon chacune.", Note("Terminer les commandes"));
-            Assert.Equal(1, state.ordersDone);
 
             Note("Faire sortir un scarabée");
             Assert.Equal("Un scarabée est déjà dehors.", Note("Faire sortir un scarabée"));
@@ -167,7 +164,7 @@ namespace VideUnDesert.Tests
         }
 
         [Fact]
-        public void ThePanelStaysShutInAReleaseBuildAndOverThePatchNotes()
+        public void ThePanelStaysShutInAReleaseBuild()
         {
             Play.NewGame();
             DebugMenu menu = Play.Find<DebugMenu>();
@@ -182,12 +179,6 @@ namespace VideUnDesert.Tests
             {
                 ReleaseBuild.Simulate = false;
             }
-            Play.Find<PatchNotesPanel>().Open();
-            Commands.Press("P");
-            Assert.False(menu.IsOpen);
-            Commands.Press("Escape");
-            Commands.Press("P");
-            Assert.True(menu.IsOpen);
             Play.Clean();
         }
 

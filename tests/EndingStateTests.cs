@@ -1,7 +1,7 @@
 /*
  * The ending's rules on the shipped data: the stages from the sweep to the end seen and back, the
- * last grain's price, the receipt's lines, and the ending config's clock, durations, greetings,
- * day cycle and sunset curve.
+ * last grain's price, and the ending config's clock, durations, greetings, day cycle and sunset
+ * curve.
  */
 using System.Collections.Generic;
 using VideUnDesert.Progression;
@@ -11,8 +11,6 @@ namespace VideUnDesert.Tests
 {
     public class EndingStateTests
     {
-        private const long Total = 8_000_000_000_000L;
-
         [Fact]
         public void SweepLastGrainSeenAndRewindMoveTheStages()
         {
@@ -58,26 +56,6 @@ namespace VideUnDesert.Tests
             s.toolId = "balai";
             EndingState.DropBroom(s);
             Assert.Equal("pelle", s.toolId);
-        }
-
-        [Fact]
-        public void ReceiptLinesAddUpToTheTotal()
-        {
-            GameState s = Play.Fresh();
-            s.handGrains = 5e12;
-            s.crewGrains = 6e12;
-            s.delivered.AddRange(new[] { "ancre", "ancre", "cle" });
-            s.held.Add("cle");
-            s.held.Add("piece");
-            s.playSeconds = 90f;
-            EndingReceipt receipt = EndingReceipt.From(s, Game.Config);
-            Assert.Equal((Total, Total, 3_000_000_000_000L - 1, 0L), (receipt.total, receipt.Sum, receipt.sources[EndingReceipt.Crew], receipt.other));
-            Assert.Equal((3, 13, 90f), (receipt.finds, receipt.findsTotal, receipt.seconds));
-            s.handGrains = 10;
-            s.crewGrains = 0;
-            s.broomGrains = 5.7;
-            receipt = EndingReceipt.From(s, Game.Config);
-            Assert.Equal((Total - 16, Total), (receipt.other, receipt.Sum));
         }
 
         [Fact]

@@ -1,7 +1,7 @@
 /*
- * The ending as a player reaches it: the broom's announcements and its grand sweep, the sequence of
- * beats with its lines, voices and hints, the receipt, the stage it leaves, replay and rewind,
- * saving while it runs, and the day after with its clock, HUD, sounds and greetings; then the
+ * The ending as a player reaches it: the broom's announcements, its purchase in the shop and its
+ * grand sweep, the sequence of beats with its lines, voices and hints, the receipt, the stage it
+ * leaves, replay and rewind, and the day after with its clock, HUD, sounds and greetings; then the
  * sequencer's branches and the receipt's lines.
  */
 using System.Collections.Generic;
@@ -25,24 +25,6 @@ namespace VideUnDesert.Tests
         private static EndingDirector Director => EndingDirector.Instance;
         private static string N(double grains) => NumberFormat.Full(grains);
 
-        /// <summary>A button of the debug menu, its note read, the menu closed again.</summary>
-        private static string Menu(string button)
-        {
-            Commands.Press("P");
-            Assert.True(Commands.Click(button), button);
-            string note = Play.Find<DebugMenu>().LastNote;
-            Commands.Press("P");
-            return note;
-        }
-
-        /// <summary>The shop's tool offers: the ids shown, locked ones marked.</summary>
-        private static List<string> Tools()
-        {
-            var offers = new List<ShopOffer>();
-            Shop.BuildOffers(offers, OfferKind.Tool);
-            return offers.Select(o => o.locked ? o.id + " (bloqué)" : o.id).ToList();
-        }
-
         /// <summary>The looping sound of a cue, playing and audible.</summary>
         private static bool Looping(string cue)
         {
@@ -51,20 +33,18 @@ namespace VideUnDesert.Tests
         }
 
         [Fact]
-        public void BroomIsAnnouncedBoughtSweepsTheDesertPaysWhatItBanksAndStopsTheSiteOnOneGrain()
+        public void BroomIsAnnouncedBoughtInTheShopSweepsTheDesertPaysWhatItBanksAndStopsTheSiteOnOneGrain()
         {
             Play.NewGame();
-            Assert.DoesNotContain(Tools(), t => t.StartsWith("balai"));
-            Menu("Presque fini (95 %)");
-            Assert.Contains("balai", Tools());
+            Play.Menu("Presque fini (95 %)");
             SpeechBubble bubble = Play.Find<SpeechBubble>();
             Assert.Contains(Config.broomUnlockToast, Commands.Screen());
             Assert.Equal(Config.broomUnlockLine, bubble.Line);
             DebugActions.AddMoney(Config.broom.price);
-            var offers = new List<ShopOffer>();
-            Shop.BuildOffers(offers, OfferKind.Tool);
-            Assert.True(Shop.Buy(offers.Single(o => o.id == Config.broom.id)));
+            Play.AtMarcel();
+            Assert.True(Commands.Click("Le balai"));
             Assert.Equal(Config.broomBoughtLine, bubble.Line);
+            Commands.Press("Escape");
             Commands.Wait(5f);
             Assert.Contains(Config.broomHint, Commands.Screen());
             double money = Game.State.money;
@@ -109,9 +89,8 @@ namespace VideUnDesert.Tests
         public void MarcelStartsTheEndingAndItsBeatsSpeakAndPromptInOrderUpToTheSeenStage()
         {
             Play.NewGame();
-            Menu("Un grain restant");
-            Menu("Aller au marchand");
-            Commands.Press("E");
+            Play.Menu("Un grain restant");
+            Play.AtMarcel();
             Assert.True(Director.Running);
             Assert.Contains(Config.skipHint, Commands.Screen());
             SpeechBubble bubble = Play.Find<SpeechBubble>();
@@ -152,9 +131,9 @@ namespace VideUnDesert.Tests
         public void NextSceneAndHoldingSpaceEachSkipABeat()
         {
             Play.NewGame();
-            Menu("Jouer la fin");
+            Play.Menu("Jouer la fin");
             Assert.Equal(EndingConfig.Compte, Director.Beat);
-            Assert.StartsWith("Scène « compte » passée (2 sur", Menu("Scène suivante"));
+            Assert.StartsWith("Scène « compte » passée (2 sur", Play.Menu("Scène suivante"));
             Assert.Equal(EndingConfig.MarcelWalk, Director.Beat);
             Commands.Hold("Space", Config.skipHoldSeconds * 0.5f);
             Assert.Equal(EndingConfig.MarcelWalk, Director.Beat);
@@ -167,7 +146,7 @@ namespace VideUnDesert.Tests
         public void SeeTheReceiptPrintsItLineByLineThenTheEndingIsSeen()
         {
             Play.NewGame();
-            Assert.Equal(Config.receiptCheatText, Menu("Voir le reçu"));
+            Assert.Equal(Config.receiptCheatText, Play.Menu("Voir le reçu"));
             Assert.Equal(EndingConfig.Recu, Director.Beat);
             Assert.Equal(0d, Game.RemainingGrains);
             ReceiptPanel receipt = Director.Receipt;
@@ -190,11 +169,11 @@ namespace VideUnDesert.Tests
         public void ReplayLooksAsBeforeTheGrainLeavesTheGameAsItWasAndRewindGoesBackBeforeTheStop()
         {
             Play.NewGame();
-            Assert.StartsWith("La fin n'a pas encore été vue", Menu("Revoir la fin"));
-            Menu("Après la fin");
+            Assert.StartsWith("La fin n'a pas encore été vue", Play.Menu("Revoir la fin"));
+            Play.Menu("Après la fin");
             Assert.Equal(EndingState.Seen, EndingState.Stage);
             Assert.Equal(0d, Game.RemainingGrains);
-            Assert.StartsWith(Config.replayNote, Menu("Revoir la fin"));
+            Assert.StartsWith(Config.replayNote, Play.Menu("Revoir la fin"));
             GameState state = Game.State;
             var before = (state.money, state.soldGrains, state.removedVolume, state.endClock, state.endSeconds, state.endingStage);
             Assert.True(Director.Replaying);
@@ -212,31 +191,17 @@ namespace VideUnDesert.Tests
             Director.FinishAll();
             Assert.Equal(before, (state.money, state.soldGrains, state.removedVolume, state.endClock, state.endSeconds, state.endingStage));
 
-            Menu("Revoir la fin");
+            Play.Menu("Revoir la fin");
             Commands.Wait(1f);
             Commands.Press("Escape");
             Assert.False(Director.Running);
             Assert.True(clock.Visible);
 
-            Menu("Revenir avant la fin");
+            Play.Menu("Revenir avant la fin");
             Assert.Equal(EndingState.Playing, EndingState.Stage);
             Assert.False(SiteFreeze.Frozen);
             Assert.Equal("13 h 40", Config.Clock(DayCycle.Instance.Hour));
             Assert.False(DayCycle.Instance.Flowing);
-            Play.Clean();
-        }
-
-        [Fact]
-        public void SavingWaitsWhileTheEndingIsBusy()
-        {
-            Play.NewGame();
-            AutoSave save = Play.Find<AutoSave>();
-            Menu("Jouer la fin");
-            Assert.Equal("La fin ne s'enregistre pas en cours de route.", Menu("Sauvegarder maintenant"));
-            Assert.False(save.SaveNow());
-            Menu("Après la fin");
-            Assert.False(EndingDirector.Busy);
-            Assert.NotEqual("La fin ne s'enregistre pas en cours de route.", Menu("Sauvegarder maintenant"));
             Play.Clean();
         }
 
@@ -246,7 +211,7 @@ namespace VideUnDesert.Tests
             Play.NewGame();
             HudClock clock = Play.Find<HudClock>();
             Assert.False(clock.Visible);
-            Menu("Après la fin");
+            Play.Menu("Après la fin");
             Assert.Equal("13 h 41", clock.Text);
             Assert.Contains("13 h 41", Commands.Screen());
             Commands.Wait(3f);
@@ -262,8 +227,7 @@ namespace VideUnDesert.Tests
             Assert.Contains(Config.afterHudTime.Replace(Config.durationToken, EndingConfig.Duration(EndingState.WorkSeconds)), status);
             Assert.Contains(status, s => Regex.IsMatch(s, @"^Désert vidé\. Il est \d+ h \d\d\.$"));
             SpeechBubble bubble = Play.Find<SpeechBubble>();
-            Menu("Aller au marchand");
-            Commands.Press("E");
+            Play.AtMarcel();
             Assert.Contains(bubble.Line, Config.afternoonLines.Select(l => $"{Config.dayGreeting} {l}"));
             Commands.Press("Escape");
             float endClock = Game.State.endClock;
@@ -271,9 +235,9 @@ namespace VideUnDesert.Tests
             Assert.True(Game.State.endClock - endClock > 2f * Config.after.fastFactor * 0.9f);
 
             float hour = DayCycle.Instance.Hour;
-            Assert.StartsWith("Il est ", Menu("Avancer de 3 heures"));
+            Assert.StartsWith("Il est ", Play.Menu("Avancer de 3 heures"));
             Assert.InRange(Mathf.Repeat(DayCycle.Instance.Hour - hour, 24f), 2.99f, 3.01f);
-            Menu("Avancer de 3 heures");
+            Play.Menu("Avancer de 3 heures");
             Commands.Wait(8f);
             Assert.Null(AudioManager.MusicId);
             Assert.True(Looping(Config.world.nightCue));
@@ -287,7 +251,7 @@ namespace VideUnDesert.Tests
         public void SequencerJumpsCancelsFinishesAndWaitsForClosedPanels()
         {
             Play.NewGame();
-            Menu("Un grain restant");
+            Play.Menu("Un grain restant");
             Assert.False(Director.JumpTo("nulle part"));
             Assert.True(Director.Play());
             Assert.False(Director.Play());
@@ -308,8 +272,7 @@ namespace VideUnDesert.Tests
             Assert.Equal(EndingState.Seen, EndingState.Stage);
             Assert.Equal(money + Config.lastGrainSous, Game.State.money);
 
-            Menu("Revenir avant la fin");
-            Menu("Un grain restant");
+            Play.Menu("Revenir avant la fin", "Un grain restant");
             Play.Find<PatchNotesPanel>().Open();
             Assert.False(Director.Play());
             Play.Clean();
@@ -342,6 +305,9 @@ namespace VideUnDesert.Tests
             Assert.Equal(new[] { Config.receiptSignature, Config.thanks, Config.receiptCreditsTitle }.Concat(Config.credits),
                 lines.TakeLast(3 + Config.credits.Length));
             Assert.True(Director.Receipt.Widest <= Director.Receipt.Inner);
+            // Sources short of the total leave the rest to the other line.
+            state.crewGrains = state.machineSold = 0d;
+            Assert.Contains($"{Config.receiptOther} : {N(8e12 - 1234568)}", Director.Receipt.Transcript.Split('\n'));
             Play.Clean();
         }
     }

@@ -17,15 +17,6 @@ namespace VideUnDesert.Tests
 {
     public class FaultTests
     {
-        private static string Debug(params string[] buttons)
-        {
-            Commands.Press("P");
-            foreach (string button in buttons) Assert.True(Commands.Click(button), button);
-            string note = Play.Find<DebugMenu>().LastNote;
-            Commands.Press("P");
-            return note;
-        }
-
         private static void Research(params string[] nodes)
         {
             foreach (string node in nodes) Game.State.research.Add(node);
@@ -37,7 +28,7 @@ namespace VideUnDesert.Tests
         {
             Play.NewGame();
             GameState state = Game.State;
-            Debug("Embaucher un ouvrier");
+            Play.Menu("Embaucher un ouvrier");
             Commands.Wait(1f);
             double auto = Economy.AutoLitersPerMinute, removed = state.removedVolume;
             Commands.Wait(2f);
@@ -56,7 +47,7 @@ namespace VideUnDesert.Tests
             Play.NewGame();
             GameState state = Game.State;
             EventsConfig events = Game.Config.events;
-            Debug("Marcel au niveau 5");
+            Play.Menu("Marcel au niveau 5");
             Research("appat", "aimant");
             // Each wait is the first draw of the frame, cut by the bonus's 1.3.
             (state.scarabTimer, state.meteorTimer) = (0f, 1000f);
@@ -83,7 +74,7 @@ namespace VideUnDesert.Tests
             // A capsule lies 17 m from the start.
             Commands.Wait(0.3f);
             Assert.False(Sings());
-            Debug("Toute la recherche");
+            Play.Menu("Toute la recherche");
             Commands.Wait(0.3f);
             Assert.True(Sings());
             DebugActions.Teleport(new Vector3(-70f, 0f, -70f));
@@ -113,7 +104,7 @@ namespace VideUnDesert.Tests
         public void ResetStartsAfreshWhileTheEmpireAndTheCrewRun()
         {
             Play.NewGame();
-            Debug("Recevoir l'industrie", "Construire un empire", "Embaucher un ouvrier", "Embaucher un ouvrier");
+            Play.Menu("Recevoir l'industrie", "Construire un empire", "Embaucher un ouvrier", "Embaucher un ouvrier");
             Commands.Wait(1f);
             Commands.Press("P");
             Commands.Click("Recommencer à zéro");
@@ -128,9 +119,9 @@ namespace VideUnDesert.Tests
         public void CraterIsKnownFromTheMeteorsAnnouncement()
         {
             Play.NewGame();
-            Assert.Equal("Elle tombe encore : patienter cinq secondes.", Debug("Faire tomber une météorite", "Aller au cratère"));
+            Assert.Equal("Elle tombe encore : patienter cinq secondes.", Play.Menu("Faire tomber une météorite", "Aller au cratère"));
             Commands.Wait(5.1f);
-            Assert.StartsWith("Au bord du cratère", Debug("Aller au cratère"));
+            Assert.StartsWith("Au bord du cratère", Play.Menu("Aller au cratère"));
             Play.Clean();
         }
 
@@ -139,12 +130,12 @@ namespace VideUnDesert.Tests
         {
             Play.NewGame();
             GameState state = Game.State;
-            Debug("Niveau de Marcel + 1");
+            Play.Menu("Niveau de Marcel + 1");
             // 80 L sold, then an order for 8.8 L more: 80 - (80 - 8.8) falls short of 8.8.
             state.soldGrains = 80d * Game.Config.GrainsPerLiter;
             var order = new OrderState { kind = (int)OrderKind.Sell, target = 8.8, start = 80d };
             state.orders.Add(order);
-            Assert.Equal("1 commande terminée : un tampon chacune.", Debug("Terminer les commandes"));
+            Assert.Equal("1 commande terminée : un tampon chacune.", Play.Menu("Terminer les commandes"));
             Assert.True(order.done);
             Play.Clean();
         }

@@ -15,15 +15,11 @@ namespace VideUnDesert.Tests
 {
     public class MachineTests
     {
-        private static double Liters(double grains) => grains / Game.Config.GrainsPerLiter;
-
         [Fact]
         public void MinipelleDrivesDigsSellsAtTheStallAndLetsThePlayerOut()
         {
             Play.NewGame();
-            Commands.Press("P");
-            Assert.True(Commands.Click("Recevoir la minipelle"));
-            Commands.Press("P");
+            Play.Menu("Recevoir la minipelle");
             Excavator machine = Excavator.Instance;
             MachineDefinition definition = machine.Definition;
             PlayerVehicle vehicle = Play.Find<PlayerVehicle>();
@@ -44,7 +40,7 @@ namespace VideUnDesert.Tests
             // Two buckets in three seconds, tipped at once this close to the stall.
             Commands.Hold("Clic", 3f);
             GameState state = Game.State;
-            Assert.Equal(2d * definition.bucketLiters, Liters(state.machineSold), 2);
+            Assert.Equal(2d * definition.bucketLiters, Play.Liters(state.machineSold), 2);
             Assert.Equal(state.machineSold * Game.SousPerGrain, state.money, 0);
             Assert.Equal(2, Play.Find<CinemachineImpulseSource>().ImpulseCount);
 
@@ -71,22 +67,21 @@ namespace VideUnDesert.Tests
 
             Commands.Hold("Clic", definition.plungeSeconds + 0.1f);
             Assert.True(machine.Busy);
-            Assert.Equal(definition.bucketLiters, Liters(state.machineGrains), 2);
+            Assert.Equal(definition.bucketLiters, Play.Liters(state.machineGrains), 2);
             Commands.Wait(definition.crowdSeconds + definition.liftSeconds + definition.dumpSeconds + definition.returnSeconds);
             Assert.False(machine.Busy);
-            Assert.Equal(definition.bucketLiters, Liters(state.machineGrains), 2);
+            Assert.Equal(definition.bucketLiters, Play.Liters(state.machineGrains), 2);
 
             // Room for 100 L: the bucket takes only that, and the full load turns the aim invalid.
             state.machineGrains = (definition.capacityLiters - 100d) * Game.Config.GrainsPerLiter;
             Commands.Hold("Clic", definition.plungeSeconds + 0.1f);
-            Assert.Equal(definition.capacityLiters, Liters(state.machineGrains), 2);
+            Assert.Equal(definition.capacityLiters, Play.Liters(state.machineGrains), 2);
             Assert.False(machine.AimValid);
             Assert.Equal(0d, state.machineSold);
 
-            Commands.Press("P");
-            Assert.True(Commands.Click("Un grain restant"));
+            Play.Menu("Un grain restant");
             Assert.Equal(0d, state.machineGrains);
-            Assert.Equal(definition.capacityLiters, Liters(state.machineSold), 2);
+            Assert.Equal(definition.capacityLiters, Play.Liters(state.machineSold), 2);
             Assert.True(SiteFreeze.Frozen);
             Play.Clean();
         }

@@ -1,10 +1,9 @@
 /*
- * The menu's fade into the game, the wake-up and its replay, the patch notes and the settings
- * file's sensitivity, each tried from the start as a player would.
+ * The wake-up and its replay, the patch notes and the settings file's sensitivity, each tried from
+ * the start as a player would.
  */
 using System.IO;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using VideUnDesert.Core;
 using VideUnDesert.Host;
 using VideUnDesert.Player;
@@ -17,19 +16,6 @@ namespace VideUnDesert.Tests
     public class MenuTests
     {
         [Fact]
-        public void NewGameFadesOutThenLoadsTheGameScene()
-        {
-            Play.Boot();
-            Assert.True(Commands.Click("Nouvelle partie"));
-            Assert.Equal(SceneNames.MainMenu, SceneManager.LoadedScene);
-            Assert.NotNull(Play.Find<ScreenFade>());
-            Commands.Wait(0.6f);
-            Assert.Equal(SceneNames.Game, SceneManager.LoadedScene);
-            Assert.Null(Play.Find<ScreenFade>());
-            Play.Clean();
-        }
-
-        [Fact]
         public void TheWakeUpSaysMarcelsLinesInTurnAndReplays()
         {
             Play.NewGame();
@@ -37,8 +23,7 @@ namespace VideUnDesert.Tests
             Assert.Contains(wake[0], Commands.Screen());
             Commands.Wait(3f);
             Assert.Contains(wake[1], Commands.Screen());
-            Commands.Press("P");
-            Assert.True(Commands.Click("Rejouer le réveil"));
+            Play.Menu("Rejouer le réveil");
             Assert.Contains(wake[0], Commands.Screen());
             Play.Clean();
         }
@@ -48,12 +33,11 @@ namespace VideUnDesert.Tests
         {
             Play.NewGame();
             PatchNotesConfig notes = Game.Config.notes;
-            Commands.Press("P");
-            Assert.True(Commands.Click("Voir les nouveautés"));
+            // P again over the notes leaves the panel shut.
+            Play.Menu("Voir les nouveautés");
             string shown = string.Join("\n", Commands.Screen());
             Assert.Contains(notes.version, shown);
             foreach (PatchNote note in notes.notes) Assert.Contains(note.lines[0], shown);
-            Commands.Press("P");
             Assert.DoesNotContain("[Voir les nouveautés]", Commands.Screen());
             Commands.Press("Escape");
             Assert.DoesNotContain("[Fermer]", Commands.Screen());

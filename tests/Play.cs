@@ -1,12 +1,14 @@
 /*
  * Starts the game for a test the way a player starts it: the start's three scenes registered, a
- * fresh data folder, the engine booted on the Boot scene, then the main menu's buttons. Tests run
- * one at a time, since the engine and the game keep their state in statics.
+ * fresh data folder, the engine booted on the Boot scene, then the main menu's buttons; and the
+ * steps tests share: the debug panel's buttons, E at Marcel, grains in liters. Tests run one at a
+ * time, since the engine and the game keep their state in statics.
  */
 using System;
 using System.IO;
 using UnityEngine;
 using VideUnDesert.Core;
+using VideUnDesert.DebugTools;
 using VideUnDesert.Host;
 using VideUnDesert.Progression;
 using Xunit;
@@ -55,6 +57,25 @@ namespace VideUnDesert.Tests
         public static T Find<T>() where T : UnityEngine.Object
         {
             return UnityEngine.Object.FindAnyObjectByType<T>();
+        }
+
+        public static double Liters(double grains) => grains / Game.Config.GrainsPerLiter;
+
+        /// <summary>Buttons of the debug panel clicked in turn, the panel closed again; the last one's note.</summary>
+        public static string Menu(params string[] buttons)
+        {
+            Commands.Press("P");
+            foreach (string button in buttons) Assert.True(Commands.Click(button), button);
+            string note = Find<DebugMenu>().LastNote;
+            Commands.Press("P");
+            return note;
+        }
+
+        /// <summary>E at Marcel's counter.</summary>
+        public static void AtMarcel()
+        {
+            DebugActions.TeleportToMerchant();
+            Commands.Press("E");
         }
 
         /// <summary>Nothing the game ran logged an error or threw.</summary>

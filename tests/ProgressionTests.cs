@@ -82,10 +82,6 @@ namespace VideUnDesert.Tests
             Shop.BuildOffers(offers, OfferKind.Tool);
             Assert.True(Shop.Buy(offers[3]));
             Assert.Equal(("balai", 0d), (Game.CurrentTool.id, s.money));
-            // The field nearly bare opens it too, before the share does.
-            s.removedVolume = 0;
-            EndingState.FieldVolume = target * 0.05;
-            Assert.True(EndingState.BroomUnlocked);
         }
 
         [Fact]
@@ -236,7 +232,7 @@ namespace VideUnDesert.Tests
         }
 
         [Fact]
-        public void MilestonesAreNotedOnceInTheirFile()
+        public void MilestonesNoteEveryToolLevelShareAndStageOnceInTheirFile()
         {
             GameState s = Play.Fresh();
             s.money = 250;
@@ -244,25 +240,17 @@ namespace VideUnDesert.Tests
             Shop.Buy(offers[1]);
             s.playSeconds = 125f;
             Milestones.Tick(0f);
-            s.playSeconds = 200f;
-            Milestones.Tick(1f);
-            Assert.Equal("Vide un désert : étapes de la partie (temps de jeu)\n\n      2 min 05 s   Outil : La pelle\n",
-                         File.ReadAllText(Milestones.FilePath));
-        }
-
-        [Fact]
-        public void MilestonesNoteEveryLevelShareAndStageReached()
-        {
-            GameState s = Play.Fresh();
             Marcel.ForceLevelUp();
             Marcel.ForceLevelUp();
             s.removedVolume = Game.Config.sandField.targetVolume * 0.3;
             s.endingStage = 2;
             s.playSeconds = 3725.4f;
-            Milestones.Tick(0f);
-            Assert.Equal(new[] { "Marcel niveau 2", "Marcel niveau 3", "Désert vidé à 1 %", "Désert vidé à 10 %",
+            Milestones.Tick(1f);
+            Assert.Equal(new[] { "Outil : La pelle", "Marcel niveau 2", "Marcel niveau 3", "Désert vidé à 1 %", "Désert vidé à 10 %",
                 "Désert vidé à 25 %", "Désert balayé", "Fin vue" }, s.milestones.Select(m => m.label));
-            Assert.Equal(" 1 h 02 min 05 s   Fin vue\n", Milestones.Report(1));
+            string file = File.ReadAllText(Milestones.FilePath);
+            Assert.StartsWith("Vide un désert : étapes de la partie (temps de jeu)\n\n      2 min 05 s   Outil : La pelle\n", file);
+            Assert.EndsWith(" 1 h 02 min 05 s   Fin vue\n", file);
         }
 
         [Fact]

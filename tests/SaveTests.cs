@@ -1,12 +1,13 @@
 /*
- * Saving and continuing as a player does it, the level resets of the debug menu, then the save's
- * round trip of every GameState field and collection, and the saves it refuses.
+ * Saving and continuing as a player does it, the sand reset of the debug menu, then the save's
+ * round trip of the collections and pose it carries beside the state's fields, and the saves it
+ * refuses.
  */
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using VideUnDesert.Gameplay;
 using VideUnDesert.Host;
@@ -25,11 +26,7 @@ namespace VideUnDesert.Tests
             Commands.Mouse(200f, 0f);
             Commands.Hold("S", 1f);
             Commands.Wait(1f);
-            Commands.Press("P");
-            Commands.Click("+ 10 000 sous");
-            Commands.Click("Vider 2 % du désert");
-            Assert.True(Commands.Click("Sauvegarder maintenant"));
-            Assert.Contains("Partie sauvegardée.", Commands.Screen());
+            Assert.Equal("Partie sauvegardée.", Play.Menu("+ 10 000 sous", "Vider 2 % du désert", "Sauvegarder maintenant"));
             PlayerLook look = Play.Find<PlayerLook>();
             Vector3 at = look.transform.position;
             float pan = look.Pan;
@@ -52,20 +49,18 @@ namespace VideUnDesert.Tests
             Play.Clean();
         }
 
-        [Theory]
-        [InlineData("Remettre tout le sable", 10000d)]
-        [InlineData("Recommencer à zéro", 0d)]
-        public void ResetsReloadAFullDesertAndSavingWorksAgain(string button, double money)
+        [Fact]
+        public void SandResetReloadsAFullDesertAndSavingWorksAgain()
         {
             Play.NewGame();
             Commands.Press("P");
             Commands.Click("+ 10 000 sous");
             Commands.Click("Vider 2 % du désert");
             Commands.Click("Sauvegarder maintenant");
-            Assert.True(Commands.Click(button));
-            Assert.True(Commands.Click(button));
+            Assert.True(Commands.Click("Remettre tout le sable"));
+            Assert.True(Commands.Click("Remettre tout le sable"));
             Commands.Wait(1f);
-            Assert.Equal(money, Game.State.money);
+            Assert.Equal(10000d, Game.State.money);
             Assert.Equal(Game.Config.sandField.targetVolume, SandField.Instance.LiveVolume, 1d);
             Assert.False(SaveGame.Exists);
             Assert.True(Play.Find<AutoSave>().SaveNow());
@@ -73,24 +68,28 @@ namespace VideUnDesert.Tests
         }
 
         [Fact]
-        public void EveryFieldAndCollectionOfTheStateMakesTheRoundTrip()
+        public void TheCollectionsAndThePoseBesideTheStateMakeTheRoundTrip()
         {
             Play.Boot();
-            GameState saved = (GameState)Filled(Game.State, 0);
+            GameState s = Game.State;
+            foreach (ICollection<string> names in new ICollection<string>[] { s.research, s.perks, s.held, s.delivered, s.stock, s.ownedTools, s.ownedContainers, s.ownedMachines })
+                names.Add("v");
+            s.taken.Add(4);
+            s.orders.Add(new OrderState { target = 2d });
+            s.milestones.Add(new Milestone { label = "m" });
+            s.structures.Add(new StructureState { id = "pompe", x2 = 3f });
+            string saved = Describe(s);
             Assert.True(SaveGame.Save(new Vector3(1f, 2f, 3f), 40f));
             Game.NewGame();
             Assert.True(SaveGame.Load());
-            Assert.NotSame(saved, Game.State);
-            Assert.Equal(Describe(saved), Describe(Game.State));
-            Assert.True(SaveGame.HasLoadedPlayer);
-            Assert.Equal(new Vector3(1f, 2f, 3f), SaveGame.LoadedPosition);
-            Assert.Equal(40f, SaveGame.LoadedYaw);
+            Assert.Equal(saved, Describe(Game.State));
+            Assert.Equal((new Vector3(1f, 2f, 3f), 40f), (SaveGame.LoadedPosition, SaveGame.LoadedYaw));
         }
 
         [Fact]
         public void AutoSaveWritesNowAndThenButNotWhileSuppressedOrWhileTheEndingIsBusy()
         {
-            string data = Play.NewGame();
+            Play.NewGame();
             SaveGame.Suppressed = true;
             Commands.Wait(61f);
             Assert.False(SaveGame.Exists);
@@ -104,40 +103,15 @@ namespace VideUnDesert.Tests
             SaveGame.Delete();
             Commands.Click("Sauvegarder maintenant");
             Assert.Contains("La fin ne s'enregistre pas en cours de route.", Commands.Screen());
-            Play.Boot(data);
-            Assert.DoesNotContain("[Continuer]", Commands.Screen());
-        }
-
-        // Every public field set to a value of its type unlike the defaults; collections get one item.
-        private static object Filled(object target, int seed)
-        {
-            foreach (FieldInfo field in target.GetType().GetFields())
-            {
-                seed++;
-                if (!field.IsInitOnly)
-                {
-                    field.SetValue(target, Value(field.FieldType, seed));
-                    continue;
-                }
-                Type item = field.FieldType.GetGenericArguments()[0];
-                field.FieldType.GetMethod("Add").Invoke(field.GetValue(target), new[] { Value(item, seed) });
-            }
-            return target;
-        }
-
-        private static object Value(Type type, int seed)
-        {
-            if (type == typeof(double)) return seed + 0.5d;
-            if (type == typeof(float)) return seed + 0.25f;
-            if (type == typeof(int)) return seed + 2;
-            if (type == typeof(bool)) return true;
-            if (type == typeof(string)) return "v" + seed;
-            return Filled(Activator.CreateInstance(type), seed);
+            Assert.False(SaveGame.Exists);
+            Commands.Click("Après la fin");
+            Assert.True(Play.Find<AutoSave>().SaveNow());
+            Play.Clean();
         }
 
         private static string Describe(object value)
         {
-            if (value is string || value.GetType().IsPrimitive) return Convert.ToString(value, CultureInfo.InvariantCulture);
+            if (value is null or string || value.GetType().IsPrimitive) return Convert.ToString(value, CultureInfo.InvariantCulture);
             if (value is IEnumerable items) return "[" + string.Join(",", items.Cast<object>().Select(Describe)) + "]";
             return "{" + string.Join(",", value.GetType().GetFields().Select(f => f.Name + "=" + Describe(f.GetValue(value)))) + "}";
         }

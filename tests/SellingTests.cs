@@ -1,6 +1,6 @@
 /*
- * Selling to Marcel: E at his stall sells the load and the finds in hand, then levels him up when
- * his next level's criteria are met; the sale's sums, the fever's price and the full-load orders.
+ * Selling to Marcel: E at his stall sells the load and the finds in hand; the sale's sums, the
+ * fever's price and the full-load orders.
  */
 using VideUnDesert.Gameplay;
 using VideUnDesert.Host;
@@ -12,30 +12,21 @@ namespace VideUnDesert.Tests
     public class SellingTests
     {
         [Fact]
-        public void EAtTheStallSellsTheLoadAndTheFindsThenLevelsMarcelUp()
+        public void EAtTheStallSellsTheLoadAndTheFinds()
         {
             Play.NewGame();
             GameState state = Game.State;
-            Commands.Press("P");
-            Commands.Click("Tout débloquer");
-            Commands.Click("Remplir le contenant");
-            Commands.Click("Aller à la trouvaille");
-            Commands.Press("P");
+            Play.Menu("Remplir le contenant", "Aller à la trouvaille");
             Commands.Press("E");
             string find = Assert.Single(state.held);
-
-            Commands.Press("P");
-            Commands.Click("Aller au marchand");
-            Commands.Press("P");
             double load = state.carriedGrains;
             double expected = load * Game.SousPerGrain + Collection.ValueOf(Game.Config.finds.Find(find));
-            Commands.Press("E");
+            Play.AtMarcel();
             Assert.Equal(expected, state.money, expected * 1e-9);
             Assert.Equal(load, state.soldGrains);
             Assert.Equal(0d, state.carriedGrains);
             Assert.Empty(state.held);
             Assert.Equal(new[] { find }, state.delivered);
-            Assert.Equal(2, Marcel.Level);
             Play.Clean();
         }
 

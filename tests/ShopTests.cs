@@ -1,7 +1,7 @@
 /*
  * Marcel's shop as E at his stall opens it: the panel holding the controls until closed, the tools
  * bought or refused and the pelle dug with, the Marcel tab with his level, orders and gifts and his
- * level-up line, the research, the showcase, and the broom bought near the end for the sweep.
+ * level-up line, the research and the showcase.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -21,13 +21,12 @@ namespace VideUnDesert.Tests
         private static ShopPanel Shop => Play.Find<ShopPanel>();
         private static string Line => Play.Find<SpeechBubble>().Line;
 
-        /// <summary>A new game, its state set up, then E at Marcel's counter.</summary>
-        private static GameState AtMarcel(System.Action<GameState> setUp = null)
+        /// <summary>A new game, its state set up, then the shop opened at Marcel's counter.</summary>
+        private static GameState Opened(System.Action<GameState> setUp)
         {
             Play.NewGame();
-            setUp?.Invoke(Game.State);
-            DebugActions.TeleportToMerchant();
-            Commands.Press("E");
+            setUp(Game.State);
+            Play.AtMarcel();
             Assert.True(Shop.IsOpen);
             return Game.State;
         }
@@ -37,9 +36,8 @@ namespace VideUnDesert.Tests
         {
             Play.NewGame();
             Commands.Wait(15f);
-            DebugActions.TeleportToMerchant();
             PlayerInputReader input = Play.Find<PlayerInputReader>();
-            Commands.Press("E");
+            Play.AtMarcel();
             Assert.True(Shop.IsOpen);
             Assert.False(input.GameplayEnabled);
             Assert.Contains(Line, Game.Config.merchant.greeting);
@@ -61,7 +59,7 @@ namespace VideUnDesert.Tests
         [Fact]
         public void ToolsTabRefusesThePelleWithoutTheSousThenSellsItAndItDigsAScoop()
         {
-            GameState state = AtMarcel(s => s.money = 249d);
+            GameState state = Opened(s => s.money = 249d);
             Assert.Contains("[Outils]", Commands.Screen());
             Assert.Contains("[La pelle — 250 sous]", Commands.Screen());
             Assert.True(Commands.Click("La pelle"));
@@ -91,7 +89,7 @@ namespace VideUnDesert.Tests
         public void MarcelLevelsUpSayingSoThenHisTabShowsLevelOrdersAndAGiftToChoose()
         {
             OrderState order = null;
-            GameState state = AtMarcel(s =>
+            GameState state = Opened(s =>
             {
                 s.soldGrains = 200d * Game.Config.GrainsPerLiter;
                 s.held.Add("capsule");
@@ -127,7 +125,7 @@ namespace VideUnDesert.Tests
         [Fact]
         public void ResearchTabBuysAnAvailableNodeAndRefusesTheOthers()
         {
-            GameState state = AtMarcel(s => { s.marcelLevel = 2; s.eclats = 3d; });
+            GameState state = Opened(s => { s.marcelLevel = 2; s.eclats = 3d; });
             Assert.True(Commands.Click("Recherche •"));
             List<string> screen = Commands.Screen();
             Assert.Contains("[Lame élargie — 6 éclats — après Manche rallongé]", screen);
@@ -146,30 +144,12 @@ namespace VideUnDesert.Tests
         [Fact]
         public void ShowcaseCountsTheFindsDelivered()
         {
-            AtMarcel(s => { s.marcelLevel = 2; s.held.Add("capsule"); s.delivered.Add("capsule"); });
+            Opened(s => { s.marcelLevel = 2; s.held.Add("capsule"); s.delivered.Add("capsule"); });
             Assert.True(Commands.Click("Vitrine"));
             List<string> screen = Commands.Screen();
             Assert.Contains($"Sortes livrées : 1 sur {Game.Config.finds.finds.Length}", screen);
             Assert.Contains("Capsule de soda : 2", screen);
             Assert.Contains("Boussole : 0", screen);
-            Play.Clean();
-        }
-
-        [Fact]
-        public void NearTheEndTheBroomIsBoughtInTheShopSweepsAndMarcelThenStartsTheEnding()
-        {
-            GameState state = AtMarcel(s => { s.money = 1d; DebugActions.NearlyDone(); });
-            Assert.True(Commands.Click("Le balai"));
-            Assert.Equal(Game.Config.ending.broom.id, state.toolId);
-            Assert.Equal(Game.Config.ending.broomBoughtLine, Play.Find<SpeechBubble>().Line);
-            Commands.Press("Escape");
-            Commands.Hold("Clic", Game.Config.ending.sweepHoldSeconds + 0.5f);
-            Commands.Wait(Game.Config.ending.sweepSeconds + 3f);
-            Assert.Equal(EndingState.OneGrain, EndingState.Stage);
-            DebugActions.TeleportToMerchant();
-            Commands.Press("E");
-            Assert.True(EndingDirector.Instance.Running);
-            Assert.False(Shop.IsOpen);
             Play.Clean();
         }
     }

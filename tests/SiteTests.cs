@@ -14,18 +14,13 @@ namespace VideUnDesert.Tests
 {
     public class SiteTests
     {
-        private static double Liters(double grains) => grains / Game.Config.GrainsPerLiter;
-
         private static bool Shows(string end) => Commands.Screen().Any(line => line.EndsWith(end));
 
         [Fact]
         public void BuildModePlacesTheChosenPieceSaysWhyNotAndTakesItBack()
         {
             Play.NewGame();
-            Commands.Press("P");
-            Commands.Click("Recevoir pompe et relais");
-            Commands.Click("Niveau de Marcel + 1");
-            Commands.Press("P");
+            Play.Menu("Recevoir pompe et relais", "Niveau de Marcel + 1");
             Commands.Press("B");
             Assert.True(Play.Find<Builder>().Active);
             Assert.True(Shows("Construction : Relais (1 en réserve). Molette : choisir, clic : poser ou reprendre. B : sortir."));
@@ -47,9 +42,7 @@ namespace VideUnDesert.Tests
 
             // The relay, a step closer, buys the load on the spot.
             Commands.Hold("W", 0.3f);
-            Commands.Press("P");
-            Commands.Click("Remplir le contenant");
-            Commands.Press("P");
+            Play.Menu("Remplir le contenant");
             double load = Game.State.carriedGrains;
             Commands.Press("E");
             Assert.Equal(0d, Game.State.carriedGrains);
@@ -66,30 +59,20 @@ namespace VideUnDesert.Tests
         public void PumpAndEmpireDrawTheSandAndSellIt()
         {
             Play.NewGame();
-            Commands.Press("P");
-            Commands.Click("Poser une pompe ici");
-            Assert.True(Shows("Impossible devant : Marcel doit être au niveau 3."));
-            Commands.Click("Niveau de Marcel + 1");
-            Commands.Click("Niveau de Marcel + 1");
-            Commands.Click("Poser une pompe ici");
-            Assert.Contains(Commands.Screen(), line => line.StartsWith("Pompe posée"));
-            Commands.Press("P");
+            Assert.EndsWith("Impossible devant : Marcel doit être au niveau 3.", Play.Menu("Poser une pompe ici"));
+            Assert.StartsWith("Pompe posée", Play.Menu("Niveau de Marcel + 1", "Niveau de Marcel + 1", "Poser une pompe ici"));
             PlacedStructure pump = StructureSite.Instance.Placed.Single();
             double flow = Structures.PumpFlow(pump.Definition, SandField.Instance.SampleSand(pump.transform.position));
             GameState state = Game.State;
             double before = state.pumpGrains;
             Commands.Wait(2f);
-            Assert.InRange(Liters(state.pumpGrains - before), flow * 1.95, flow * 2.01);
+            Assert.InRange(Play.Liters(state.pumpGrains - before), flow * 1.95, flow * 2.01);
 
-            Commands.Press("P");
-            Commands.Click("Recevoir l'industrie");
-            Commands.Click("Construire un empire");
-            Assert.Contains(Commands.Screen(), line => line.StartsWith("Empire posé"));
-            Commands.Press("P");
+            Assert.StartsWith("Empire posé", Play.Menu("Recevoir l'industrie", "Construire un empire"));
             double nominal = StructureSite.Instance.Placed.Sum(p => Structures.NominalLiters(p.Definition));
             before = state.industryGrains;
             Commands.Wait(1f);
-            Assert.InRange(Liters(state.industryGrains - before), nominal, nominal * Game.Config.structures.hydraulicBoost);
+            Assert.InRange(Play.Liters(state.industryGrains - before), nominal, nominal * Game.Config.structures.hydraulicBoost);
             Assert.Equal(state.pumpGrains + state.industryGrains, state.soldGrains, 0);
             Assert.Equal(state.soldGrains * Game.SousPerGrain, state.money, 0);
             Play.Clean();
@@ -99,10 +82,7 @@ namespace VideUnDesert.Tests
         public void CrewDigsAtTheFlagStopsWithTheEndingAndSettlesItsBarrows()
         {
             Play.NewGame();
-            Commands.Press("P");
-            Commands.Click("Embaucher un ouvrier");
-            Commands.Click("Embaucher un ouvrier");
-            Commands.Press("P");
+            Play.Menu("Embaucher un ouvrier", "Embaucher un ouvrier");
             DebugActions.PlantFlag(new Vector3(20f, 0f, 30f));
             CrewConfig crew = Game.Config.crew;
             Vector3 funnel = Merchant.Instance.FunnelPoint;
@@ -112,20 +92,19 @@ namespace VideUnDesert.Tests
             float worked = Time.time;
             Commands.Wait(50f);
             // One full barrow each so far.
-            Assert.Equal(2d * crew.loadLiters, Liters(state.crewGrains), 0);
+            Assert.Equal(2d * crew.loadLiters, Play.Liters(state.crewGrains), 0);
 
             EndingState.SetStage(EndingState.OneGrain);
             worked = Time.time - worked;
             Commands.Wait(10f);
-            Assert.Equal(2d * crew.loadLiters, Liters(state.crewGrains), 0);
+            Assert.Equal(2d * crew.loadLiters, Play.Liters(state.crewGrains), 0);
             EndingState.Rewind();
             float again = Time.time;
             Commands.Wait(10f);
             worked += Time.time - again;
 
-            Commands.Press("P");
-            Assert.True(Commands.Click("Un grain restant"));
-            Assert.InRange(Liters(state.crewGrains), rate * worked * 0.99, rate * worked * 1.01);
+            Play.Menu("Un grain restant");
+            Assert.InRange(Play.Liters(state.crewGrains), rate * worked * 0.99, rate * worked * 1.01);
             Assert.Equal(state.crewGrains * Game.SousPerGrain, state.money, 0);
             Play.Clean();
         }
@@ -178,7 +157,7 @@ namespace VideUnDesert.Tests
             {
                 double before = state.industryGrains;
                 Commands.Wait(1f);
-                return Liters(state.industryGrains - before);
+                return Play.Liters(state.industryGrains - before);
             }
             StructureDefinition extractor = config.Find("extracteur");
             site.Place(extractor, new Vector3(30f, 0f, 30f));

@@ -1,11 +1,14 @@
 /*
- * The start as a player uses it: the menu's buttons, a new game's scene, the debug panel, the
- * launch capture and quitting.
+ * The start as a player uses it: the menu's buttons, a new game's fade into its scene, the launch
+ * capture and quitting.
  */
 using System.Diagnostics;
 using System.IO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using VideUnDesert.Core;
 using VideUnDesert.Host;
+using VideUnDesert.UI;
 using Xunit;
 
 namespace VideUnDesert.Tests
@@ -13,15 +16,17 @@ namespace VideUnDesert.Tests
     public class StartTests
     {
         [Fact]
-        public void MenuShowsItsButtonsAndNewGameRunsTheGameScene()
+        public void MenuShowsItsButtonsAndNewGameFadesIntoTheGameScene()
         {
             Play.Boot();
             Assert.Equal(new[] { "Vide un désert", "[Nouvelle partie]", "[Quitter]" }, Commands.Screen());
             Assert.True(Commands.Click("Nouvelle partie"));
-            Commands.Wait(2f);
+            Assert.Equal(SceneNames.MainMenu, SceneManager.LoadedScene);
+            Assert.NotNull(Play.Find<ScreenFade>());
+            Commands.Wait(0.6f);
+            Assert.Equal(SceneNames.Game, SceneManager.LoadedScene);
+            Assert.Null(Play.Find<ScreenFade>());
             Assert.Contains(Commands.Screen(), line => line.EndsWith(" grains restants"));
-            Assert.True(Commands.Press("P"));
-            Assert.Contains("[Recommencer à zéro]", Commands.Screen());
             Play.Clean();
         }
 

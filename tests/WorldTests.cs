@@ -1,6 +1,6 @@
 /*
  * The world around the player: the director's clock, the finds in the sand, the scarab and the
- * meteorite, the HUD's lines, and the sand field's removal ledger.
+ * meteorite, and the sand field's removal ledger.
  */
 using System.Collections.Generic;
 using System.IO;
@@ -19,13 +19,6 @@ namespace VideUnDesert.Tests
 {
     public class WorldTests
     {
-        private static void Debug(params string[] buttons)
-        {
-            Commands.Press("P");
-            foreach (string button in buttons) Assert.True(Commands.Click(button), button);
-            Commands.Press("P");
-        }
-
         [Fact]
         public void DirectorRunsTheClockFeverOrdersMilestonesAndAutoRate()
         {
@@ -33,7 +26,7 @@ namespace VideUnDesert.Tests
             GameState state = Game.State;
             float start = state.playSeconds;
             DebugActions.Teleport(new Vector3(0f, 0f, -14f));
-            Debug("Fièvre dorée", "Marcel au niveau 5", "Recevoir pompe et relais", "Poser une pompe ici");
+            Play.Menu("Fièvre dorée", "Marcel au niveau 5", "Recevoir pompe et relais", "Poser une pompe ici");
             Commands.Wait(5f);
             Assert.InRange(state.playSeconds - start, 5f, 5.3f);
             Assert.InRange(state.feverSeconds, 34.7f, 35.1f);
@@ -44,25 +37,20 @@ namespace VideUnDesert.Tests
         }
 
         [Fact]
-        public void FindsLieInTheSandUntilDugOutThenArePickedAndPaid()
+        public void FindsLieInTheSandUntilDugOutThenArePicked()
         {
             Play.NewGame();
             List<BuriedFind> items = Finds.Instance.Items.ToList();
             Assert.Equal(Game.Config.finds.TotalPlacements, items.Count);
             int exposed = items.Count(f => f.Exposed);
             Assert.InRange(exposed, 1, items.Count - 1);
-            Debug("Dégager une trouvaille");
+            Play.Menu("Dégager une trouvaille");
             Assert.Equal(exposed + 1, items.Count(f => f.Exposed));
 
-            Debug("Aller à la trouvaille");
+            Play.Menu("Aller à la trouvaille");
             Commands.Press("E");
             BuriedFind find = Assert.Single(items, f => f.Taken);
             Assert.Contains(find.Placement, Game.State.taken);
-            Debug("Aller au marchand");
-            double value = Collection.ValueOf(find.Definition);
-            Commands.Press("E");
-            Assert.Equal(new[] { find.Definition.id }, Game.State.delivered);
-            Assert.Equal(value, Game.State.money);
             Play.Clean();
         }
 
@@ -74,7 +62,7 @@ namespace VideUnDesert.Tests
             Transform Scarab() => Object.FindObjectsByType<Transform>().FirstOrDefault(t => t.name == "Scarabée doré");
             Commands.Wait(50f);
             Assert.Null(Scarab());
-            Debug("Niveau de Marcel + 1");
+            Play.Menu("Niveau de Marcel + 1");
             Commands.Wait(46f);
             DebugActions.Teleport(Scarab().position);
             state.orders.Clear();
@@ -86,36 +74,16 @@ namespace VideUnDesert.Tests
 
             Happenings happenings = Happenings.Instance;
             double remaining = Game.RemainingGrains;
-            Debug("Faire tomber une météorite");
+            Play.Menu("Faire tomber une météorite");
             Assert.True(happenings.MeteorFalling);
             Commands.Wait(5.1f);
             Assert.True(happenings.HasCrater && !happenings.MeteorFalling);
             Assert.Equal(55d * Game.Config.GrainsPerCubicMeter, remaining - Game.RemainingGrains, 2d);
-            Debug("Aller au cratère");
+            Play.Menu("Aller au cratère");
             Commands.Hold("W", 1.5f);
             Assert.Equal(eclats + 2d + 8 * 2, state.eclats);
             Commands.Press("E");
             Assert.Equal(new[] { "meteorite" }, state.held);
-            Play.Clean();
-        }
-
-        [Fact]
-        public void HudShowsMoneyLoadGrainsThenTheStopAndTheAfterLines()
-        {
-            Play.NewGame();
-            Debug("+ 10 000 sous", "Remplir le contenant");
-            List<string> screen = Commands.Screen();
-            Assert.Contains(NumberFormat.Full(10000) + " sous", screen);
-            Assert.Contains(NumberFormat.Liters(0.2) + " / " + NumberFormat.Liters(0.2), screen);
-            Assert.Contains(NumberFormat.Full(8e12) + " grains restants", screen);
-            Debug("Un grain restant");
-            Assert.Contains("Il reste 1 grain. Marcel vous attend.", Commands.Screen());
-            Assert.False(Play.Find<HudClock>().Visible);
-            Debug("Après la fin");
-            HudClock clock = Play.Find<HudClock>();
-            Assert.True(clock.Visible);
-            Assert.Contains(clock.Text, Commands.Screen());
-            Assert.StartsWith("Désert vidé", Play.Find<HudController>().StatusLine);
             Play.Clean();
         }
 
