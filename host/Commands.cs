@@ -92,15 +92,13 @@ namespace VideUnDesert.Host
             return lines;
         }
 
-        /// <summary>Not hidden by a switched-off canvas or a transparent group above it.</summary>
+        /// <summary>Not hidden by a switched-off canvas above it.</summary>
         private static bool Shown(Component component)
         {
             for (Transform t = component.transform; t != null; t = t.parent)
             {
                 Canvas canvas = t.GetComponent<Canvas>();
                 if (canvas != null && !canvas.enabled) return false;
-                CanvasGroup group = t.GetComponent<CanvasGroup>();
-                if (group != null && group.alpha <= 0.01f) return false;
             }
             return true;
         }

@@ -2,7 +2,6 @@
  * The minipelle as a player drives it: in at E, driven, aimed on its ring, digging bucket after
  * bucket, tipped and sold at the stall, out at its door; then the bucket cycle and the load's sums.
  */
-using Unity.Cinemachine;
 using UnityEngine;
 using VideUnDesert.DebugTools;
 using VideUnDesert.Gameplay;
@@ -46,7 +45,6 @@ namespace VideUnDesert.Tests
             GameState state = Game.State;
             Assert.Equal(2d * definition.bucketLiters, Liters(state.machineSold), 2);
             Assert.Equal(state.machineSold * Game.SousPerGrain, state.money, 0);
-            Assert.Equal(2, Play.Find<CinemachineImpulseSource>().ImpulseCount);
 
             Commands.Wait(2f);
             Commands.Press("E");

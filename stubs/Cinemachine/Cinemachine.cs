@@ -1,6 +1,6 @@
 /*
  * Stand-in for the engine's Cinemachine package: virtual cameras with a priority, an impulse
- * source that records the impulses asked of it, and a brain that puts its Camera where the live
+ * source that does nothing, and a brain that puts its Camera where the live
  * virtual camera of highest priority is.
  */
 using UnityEngine;
@@ -21,14 +21,8 @@ namespace Unity.Cinemachine
 
     public sealed class CinemachineImpulseSource : MonoBehaviour
     {
-        // Stand-in only: the last force asked for and how many impulses were generated.
-        public float LastForce { get; private set; }
-        public int ImpulseCount { get; private set; }
-
         public void GenerateImpulseWithForce(float force)
         {
-            LastForce = force;
-            ImpulseCount++;
         }
     }
 

@@ -9,8 +9,6 @@ namespace UnityEngine
 {
     public static class Application
     {
-        public static event Action quitting;
-
         public static bool isEditor => false;
 
         public static string persistentDataPath
@@ -27,11 +25,6 @@ namespace UnityEngine
             }
         }
 
-        public static void Quit()
-        {
-            if (Engine.QuitRequested) return;
-            Engine.QuitRequested = true;
-            quitting?.Invoke();
-        }
+        public static void Quit() => Engine.QuitRequested = true;
     }
 }

@@ -53,7 +53,6 @@ namespace UnityEngine
             SceneManager.LoadedScene = null;
             Time.Reset();
             Random.InitState(Random.DefaultSeed);
-            Shader.globals.Clear();
             Keyboard.current.Clear();
             Mouse.current.Clear();
             Cursor.Reset();
@@ -71,8 +70,6 @@ namespace UnityEngine
         {
             RunHooks(RuntimeInitializeLoadType.SubsystemRegistration);
             RunHooks(RuntimeInitializeLoadType.AfterAssembliesLoaded);
-            RunHooks(RuntimeInitializeLoadType.BeforeSplashScreen);
-            RunHooks(RuntimeInitializeLoadType.BeforeSceneLoad);
             LoadScene(firstScene, false);
             if (!afterSceneLoadRan)
             {
@@ -177,14 +174,6 @@ namespace UnityEngine
             {
                 c.pending = false;
                 Sync(c, true);
-            }
-            try
-            {
-                SceneManager.RaiseLoaded(new Scene(name));
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
             }
         }
 

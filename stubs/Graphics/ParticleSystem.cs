@@ -1,6 +1,5 @@
 /*
- * Stand-in for the engine's ParticleSystem: nothing is simulated; it counts what was emitted or
- * set, and whether it plays.
+ * Stand-in for the engine's ParticleSystem: nothing is simulated or kept.
  */
 namespace UnityEngine
 {
@@ -25,13 +24,16 @@ namespace UnityEngine
             public float rotation;
         }
 
-        public int particleCount { get; private set; }
-        public bool isPlaying { get; private set; }
+        public void Emit(int count)
+        {
+        }
 
-        public void Emit(int count) => particleCount += count;
-        public void Emit(EmitParams emitParams, int count) => particleCount += count;
-        public void SetParticles(Particle[] particles, int size) => particleCount = size;
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Emit(EmitParams emitParams, int count)
+        {
+        }
+
+        public void SetParticles(Particle[] particles, int size)
+        {
+        }
     }
 }

@@ -1,27 +1,23 @@
 /*
- * Stand-in for the engine's textures and art assets: sizes and formats are kept, pixels are not
- * (a texture is one flat fill colour). Sprite, Material and Mesh are named placeholders.
+ * Stand-in for the engine's textures and art assets: sizes are kept, pixels are not (a texture
+ * is one flat fill colour). Sprite is a named placeholder.
  */
 namespace UnityEngine
 {
     public enum TextureFormat
     {
-        RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5
+        RGB24,
+        RGBA32
     }
 
     public enum RenderTextureFormat
     {
-        ARGB32 = 0,
-        Default = 7
+        ARGB32
     }
 
     public enum RenderTextureReadWrite
     {
-        Default = 0,
-        Linear = 1,
-        sRGB = 2
+        sRGB
     }
 
     public class Texture : Object
@@ -36,18 +32,11 @@ namespace UnityEngine
         internal static readonly Color Sand = new Color(0.84f, 0.74f, 0.56f, 1f);
         internal Color fill = Sand;
 
-        private Texture2D()
-        {
-        }
-
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             this.width = width;
             this.height = height;
-            format = textureFormat;
         }
-
-        public TextureFormat format { get; private set; }
 
         public void ReadPixels(Rect source, int destX, int destY)
         {
@@ -65,11 +54,9 @@ namespace UnityEngine
         }
 
         public static RenderTexture active { get; set; }
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
 
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite) =>
-            new RenderTexture { width = width, height = height, depth = depthBuffer, format = format };
+            new RenderTexture { width = width, height = height };
 
         public static void ReleaseTemporary(RenderTexture temp)
         {
@@ -77,14 +64,6 @@ namespace UnityEngine
     }
 
     public sealed class Sprite : Object
-    {
-    }
-
-    public sealed class Material : Object
-    {
-    }
-
-    public sealed class Mesh : Object
     {
     }
 }

@@ -1,14 +1,14 @@
 /*
- * Stand-in for the engine's Input System package, controls: buttons and keys (pressed, pressed or
- * released this frame) and 2-D values. Press, Release and Set are stand-in only: the start program
- * and the tests work the devices between frames with them.
+ * Stand-in for the engine's Input System package, controls: buttons (pressed, pressed this
+ * frame) and 2-D values. Press, Release and Set are stand-in only: the start program and the
+ * tests work the devices between frames with them.
  */
 namespace UnityEngine.InputSystem.Controls
 {
     public class ButtonControl
     {
         private bool down;
-        private int pressedFrame = -1, releasedFrame = -1;
+        private int pressedFrame = -1;
 
         internal ButtonControl()
         {
@@ -16,8 +16,6 @@ namespace UnityEngine.InputSystem.Controls
 
         public bool isPressed => down;
         public bool wasPressedThisFrame => pressedFrame == Time.frameCount;
-        public bool wasReleasedThisFrame => releasedFrame == Time.frameCount;
-        public float ReadValue() => down ? 1f : 0f;
 
         // Stand-in only: the press shows in the next frame Engine.Step runs.
         public void Press()
@@ -29,31 +27,13 @@ namespace UnityEngine.InputSystem.Controls
             }
         }
 
-        // Stand-in only: the release shows in the next frame Engine.Step runs.
-        public void Release()
-        {
-            if (down)
-            {
-                down = false;
-                releasedFrame = Time.frameCount + 1;
-            }
-        }
+        public void Release() => down = false;
 
         internal void Clear()
         {
             down = false;
-            pressedFrame = releasedFrame = -1;
+            pressedFrame = -1;
         }
-    }
-
-    public sealed class KeyControl : ButtonControl
-    {
-        internal KeyControl(Key key)
-        {
-            keyCode = key;
-        }
-
-        public Key keyCode { get; }
     }
 
     public sealed class Vector2Control

@@ -1,6 +1,6 @@
 /*
- * Stand-in for the engine's Input System package, mouse: one always-present device with three
- * buttons, a position, and a movement delta and scroll that last one frame.
+ * Stand-in for the engine's Input System package, mouse: one always-present device with a left
+ * button, and a movement delta and scroll that last one frame.
  */
 using UnityEngine.InputSystem.Controls;
 
@@ -15,9 +15,6 @@ namespace UnityEngine.InputSystem
         public static Mouse current { get; } = new Mouse();
 
         public ButtonControl leftButton { get; } = new ButtonControl();
-        public ButtonControl rightButton { get; } = new ButtonControl();
-        public ButtonControl middleButton { get; } = new ButtonControl();
-        public Vector2Control position { get; } = new Vector2Control();
         public Vector2Control delta { get; } = new Vector2Control();
         public Vector2Control scroll { get; } = new Vector2Control();
 
@@ -30,9 +27,6 @@ namespace UnityEngine.InputSystem
         internal void Clear()
         {
             leftButton.Clear();
-            rightButton.Clear();
-            middleButton.Clear();
-            position.Set(Vector2.zero);
             EndFrame();
         }
     }

@@ -76,12 +76,9 @@ namespace UnityEngine
             if (typeof(Transform).IsAssignableFrom(componentType)) return componentType.IsInstanceOfType(t) ? t : null;
             foreach (RequireComponent need in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type required in new[] { need.m_Type0, need.m_Type1, need.m_Type2 })
+                if (GetComponent(need.m_Type0) == null)
                 {
-                    if (required != null && GetComponent(required) == null)
-                    {
-                        AddComponent(required);
-                    }
+                    AddComponent(need.m_Type0);
                 }
             }
             Component c = Create(componentType);

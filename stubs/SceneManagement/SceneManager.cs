@@ -7,27 +7,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode
-    {
-        Single,
-        Additive
-    }
-
-    public struct Scene
-    {
-        internal Scene(string name)
-        {
-            this.name = name;
-        }
-
-        public string name { get; }
-    }
-
     public static class SceneManager
     {
         internal static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
-
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
         // Stand-in only: the name of the scene loaded last, or null before any.
         public static string LoadedScene { get; internal set; }
@@ -44,9 +26,5 @@ namespace UnityEngine.SceneManagement
             }
             Engine.pendingScene = sceneName;
         }
-
-        public static Scene GetActiveScene() => new Scene(LoadedScene ?? "");
-
-        internal static void RaiseLoaded(Scene scene) => sceneLoaded?.Invoke(scene, LoadSceneMode.Single);
     }
 }

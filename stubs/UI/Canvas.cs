@@ -1,6 +1,6 @@
 /*
- * Stand-in for the engine's interface roots: Canvas, CanvasGroup, CanvasScaler and
- * GraphicRaycaster hold their settings; nothing is drawn.
+ * Stand-in for the engine's interface roots: Canvas, CanvasScaler and GraphicRaycaster hold
+ * their settings; nothing is drawn.
  */
 namespace UnityEngine
 {
@@ -15,13 +15,6 @@ namespace UnityEngine
     {
         public RenderMode renderMode { get; set; }
         public int sortingOrder { get; set; }
-    }
-
-    public sealed class CanvasGroup : Behaviour
-    {
-        public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 }
 
