@@ -9,17 +9,11 @@ namespace UnityEngine
 {
     public enum AudioRolloffMode
     {
-        Logarithmic,
-        Linear,
-        Custom
+        Linear
     }
 
     public sealed class AudioClip : Object
     {
-        private AudioClip()
-        {
-        }
-
         // Stand-in only: a silent clip of the given length in seconds.
         public AudioClip(string name, float length)
         {

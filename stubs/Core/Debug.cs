@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         public static bool isDebugBuild => true;
 
-        public static void Log(object message) => Write("[Log] ", Text(message));
         public static void LogWarning(object message) => Write("[Warning] ", Text(message));
 
         public static void LogError(object message)

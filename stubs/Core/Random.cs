@@ -29,14 +29,5 @@ namespace UnityEngine
                 return new Vector2((float)(Math.Cos(angle) * radius), (float)(Math.Sin(angle) * radius));
             }
         }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                double z = Range(-1f, 1f), angle = value * 2.0 * Math.PI, radius = Math.Sqrt(Math.Max(0.0, 1.0 - z * z));
-                return new Vector3((float)(Math.Cos(angle) * radius), (float)(Math.Sin(angle) * radius), (float)z);
-            }
-        }
     }
 }

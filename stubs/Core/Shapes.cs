@@ -19,14 +19,11 @@ namespace UnityEngine
         public float xMax => Math.Max(x, x + width);
         public float yMin => Math.Min(y, y + height);
         public float yMax => Math.Max(y, y + height);
-        public Vector2 center => new Vector2(x + width / 2f, y + height / 2f);
-
-        public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
     }
 
     public struct Ray
     {
-        private Vector3 dir;
+        private readonly Vector3 dir;
 
         public Ray(Vector3 origin, Vector3 direction)
         {
@@ -34,8 +31,7 @@ namespace UnityEngine
             dir = direction.normalized;
         }
 
-        public Vector3 origin { get; set; }
-        public Vector3 direction { get => dir; set => dir = value.normalized; }
+        public Vector3 origin { get; }
 
         public Vector3 GetPoint(float distance) => origin + dir * distance;
     }

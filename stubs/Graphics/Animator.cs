@@ -1,26 +1,15 @@
 /*
- * Stand-in for the engine's Animator: it only remembers the state last played ("Idle" at first).
+ * Stand-in for the engine's Animator: nothing is played, so it stays in its first state, "Idle".
  */
 namespace UnityEngine
 {
     public struct AnimatorStateInfo
     {
-        private readonly string state;
-
-        internal AnimatorStateInfo(string state)
-        {
-            this.state = state;
-        }
-
-        // The state's own name, or its path under the base layer.
-        public bool IsName(string name) => name == state || name == "Base Layer." + state;
+        public bool IsName(string name) => name == "Idle";
     }
 
     public sealed class Animator : Behaviour
     {
-        private string state = "Idle";
-
-        public void Play(string stateName) => state = stateName;
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(state);
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => default;
     }
 }

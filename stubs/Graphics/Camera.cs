@@ -55,14 +55,5 @@ namespace UnityEngine
             float tan = TanHalfFov;
             return new Vector3(0.5f + 0.5f * local.x / (local.z * tan * aspect), 0.5f + 0.5f * local.y / (local.z * tan), local.z);
         }
-
-        // The ray from the near plane through a viewport point.
-        public Ray ViewportPointToRay(Vector3 position)
-        {
-            float tan = TanHalfFov;
-            var local = new Vector3((position.x - 0.5f) * 2f * tan * aspect, (position.y - 0.5f) * 2f * tan, 1f);
-            Vector3 direction = transform.rotation * local;
-            return new Ray(transform.position + direction * nearClipPlane, direction);
-        }
     }
 }

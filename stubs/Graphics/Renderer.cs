@@ -1,5 +1,5 @@
 /*
- * Stand-in for the engine's renderers: shadow and visibility settings, stored only.
+ * Stand-in for the engine's renderers: shadow settings, stored only.
  */
 using UnityEngine.Rendering;
 
@@ -7,13 +7,8 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
         public bool receiveShadows { get; set; } = true;
-    }
-
-    public sealed class MeshRenderer : Renderer
-    {
     }
 }
 
@@ -22,8 +17,6 @@ namespace UnityEngine.Rendering
     public enum ShadowCastingMode
     {
         Off,
-        On,
-        TwoSided,
-        ShadowsOnly
+        On
     }
 }

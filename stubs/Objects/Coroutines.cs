@@ -1,19 +1,13 @@
 /*
  * Stand-in for the engine's coroutine handle and yield instructions. Engine.Step resumes the
- * coroutines; CustomYieldInstruction types (WaitUntil, WaitWhile, WaitForSecondsRealtime) are
- * checked once a frame.
+ * coroutines; a WaitForSecondsRealtime runs as a nested routine, checked once a frame.
  */
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
@@ -28,7 +22,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
 
@@ -38,22 +32,11 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction
+    public sealed class WaitForEndOfFrame
     {
     }
 
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-
-        public virtual void Reset()
-        {
-        }
-    }
-
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
+    public sealed class WaitForSecondsRealtime : IEnumerator
     {
         private readonly float seconds;
         private float until = -1f;
@@ -63,43 +46,22 @@ namespace UnityEngine
             seconds = time;
         }
 
+        public object Current => null;
+
         // Unscaled time stands in for real time.
-        public override bool keepWaiting
+        public bool MoveNext()
         {
-            get
+            if (until < 0f)
             {
-                if (until < 0f)
-                {
-                    until = Time.unscaledTime + seconds;
-                }
-                if (Time.unscaledTime < until) return true;
-                until = -1f;
-                return false;
+                until = Time.unscaledTime + seconds;
             }
+            if (Time.unscaledTime < until) return true;
+            until = -1f;
+            return false;
         }
-    }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate)
+        public void Reset()
         {
-            this.predicate = predicate;
         }
-
-        public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting => predicate();
     }
 }

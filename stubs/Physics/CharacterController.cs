@@ -2,17 +2,11 @@
  * Stand-in for the engine's physics colliders: a CharacterController moves its transform by the
  * motion asked for, with no collision.
  */
-using System;
-
 namespace UnityEngine
 {
-    [Flags]
     public enum CollisionFlags
     {
-        None = 0,
-        Sides = 1,
-        Above = 2,
-        Below = 4
+        None
     }
 
     public class Collider : Component
@@ -22,8 +16,6 @@ namespace UnityEngine
 
     public sealed class CharacterController : Collider
     {
-        public bool isGrounded => false;
-
         public CollisionFlags Move(Vector3 motion)
         {
             if (enabled)

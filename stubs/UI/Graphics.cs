@@ -1,5 +1,5 @@
 /*
- * Stand-in for the engine's interface widgets: Graphic and Image (colour, sprite), Selectable and
+ * Stand-in for the engine's interface widgets: Graphic and Image (colour), Selectable and
  * Button (colours, interactable, an onClick event whose listeners Invoke calls). Nothing is drawn.
  */
 using UnityEngine.Events;
@@ -14,7 +14,6 @@ namespace UnityEngine.UI
 
     public sealed class Image : Graphic
     {
-        public Sprite sprite { get; set; }
     }
 
     public struct ColorBlock

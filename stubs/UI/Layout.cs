@@ -6,15 +6,7 @@ namespace UnityEngine
 {
     public enum TextAnchor
     {
-        UpperLeft,
-        UpperCenter,
-        UpperRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        LowerLeft,
-        LowerCenter,
-        LowerRight
+        UpperCenter
     }
 
     public class RectOffset
@@ -43,11 +35,9 @@ namespace UnityEngine.UI
     public sealed class LayoutElement : Behaviour
     {
         public float minWidth { get; set; } = -1f;
-        public float minHeight { get; set; } = -1f;
         public float preferredWidth { get; set; } = -1f;
         public float preferredHeight { get; set; } = -1f;
         public float flexibleWidth { get; set; } = -1f;
-        public float flexibleHeight { get; set; } = -1f;
     }
 
     public abstract class LayoutGroup : Behaviour
@@ -77,12 +67,9 @@ namespace UnityEngine.UI
     {
         public enum FitMode
         {
-            Unconstrained,
-            MinSize,
             PreferredSize
         }
 
-        public FitMode horizontalFit { get; set; }
         public FitMode verticalFit { get; set; }
     }
 }

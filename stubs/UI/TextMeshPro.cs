@@ -11,26 +11,17 @@ namespace TMPro
     public enum FontStyles
     {
         Normal = 0,
-        Bold = 1,
-        Italic = 2
+        Bold = 1
     }
 
     public enum TextAlignmentOptions
     {
         TopLeft,
-        Top,
-        TopRight,
-        Left,
-        Center,
-        Right,
-        BottomLeft,
-        Bottom,
-        BottomRight
+        Center
     }
 
     public enum TextWrappingModes
     {
-        NoWrap,
         Normal
     }
 
