@@ -41,9 +41,9 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public float spatialBlend { get; set; }
-        public float dopplerLevel { get; set; } = 1f;
-        public float minDistance { get; set; } = 1f;
-        public float maxDistance { get; set; } = 500f;
+        public float dopplerLevel { get; set; }
+        public float minDistance { get; set; }
+        public float maxDistance { get; set; }
         public AudioRolloffMode rolloffMode { get; set; }
         public float time { get; set; }
         public bool isPlaying { get; private set; }

@@ -26,7 +26,7 @@ namespace UnityEngine.UI
         }
 
         public ScaleMode uiScaleMode { get; set; }
-        public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
+        public Vector2 referenceResolution { get; set; }
         public float matchWidthOrHeight { get; set; }
     }
 

@@ -8,8 +8,8 @@ namespace UnityEngine.UI
 {
     public class Graphic : Behaviour
     {
-        public Color color { get; set; } = Color.white;
-        public bool raycastTarget { get; set; } = true;
+        public Color color { get; set; }
+        public bool raycastTarget { get; set; }
     }
 
     public sealed class Image : Graphic
@@ -18,28 +18,14 @@ namespace UnityEngine.UI
 
     public struct ColorBlock
     {
-        public Color normalColor;
         public Color highlightedColor;
         public Color pressedColor;
-        public Color disabledColor;
-        public float colorMultiplier;
-        public float fadeDuration;
-
-        public static ColorBlock defaultColorBlock => new ColorBlock
-        {
-            normalColor = new Color(1f, 1f, 1f, 1f),
-            highlightedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f, 1f),
-            pressedColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 1f),
-            disabledColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 0.5f),
-            colorMultiplier = 1f,
-            fadeDuration = 0.1f
-        };
     }
 
     public class Selectable : Behaviour
     {
         public Graphic targetGraphic { get; set; }
-        public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
+        public ColorBlock colors { get; set; }
         public bool interactable { get; set; } = true;
     }
 

@@ -11,10 +11,6 @@ namespace UnityEngine
 
     public class RectOffset
     {
-        public RectOffset()
-        {
-        }
-
         public RectOffset(int left, int right, int top, int bottom)
         {
             this.left = left;
@@ -34,25 +30,25 @@ namespace UnityEngine.UI
 {
     public sealed class LayoutElement : Behaviour
     {
-        public float minWidth { get; set; } = -1f;
-        public float preferredWidth { get; set; } = -1f;
-        public float preferredHeight { get; set; } = -1f;
-        public float flexibleWidth { get; set; } = -1f;
+        public float minWidth { get; set; }
+        public float preferredWidth { get; set; }
+        public float preferredHeight { get; set; }
+        public float flexibleWidth { get; set; }
     }
 
     public abstract class LayoutGroup : Behaviour
     {
-        public RectOffset padding { get; set; } = new RectOffset();
+        public RectOffset padding { get; set; }
         public TextAnchor childAlignment { get; set; }
     }
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         public float spacing { get; set; }
-        public bool childForceExpandWidth { get; set; } = true;
-        public bool childForceExpandHeight { get; set; } = true;
-        public bool childControlWidth { get; set; } = true;
-        public bool childControlHeight { get; set; } = true;
+        public bool childForceExpandWidth { get; set; }
+        public bool childForceExpandHeight { get; set; }
+        public bool childControlWidth { get; set; }
+        public bool childControlHeight { get; set; }
     }
 
     public sealed class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup

@@ -16,7 +16,6 @@ namespace TMPro
 
     public enum TextAlignmentOptions
     {
-        TopLeft,
         Center
     }
 
@@ -28,10 +27,10 @@ namespace TMPro
     public abstract class TMP_Text : Graphic
     {
         public string text { get; set; } = "";
-        public float fontSize { get; set; } = 36f;
+        public float fontSize { get; set; }
         public FontStyles fontStyle { get; set; }
-        public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
-        public TextWrappingModes textWrappingMode { get; set; } = TextWrappingModes.Normal;
+        public TextAlignmentOptions alignment { get; set; }
+        public TextWrappingModes textWrappingMode { get; set; }
     }
 
     public sealed class TextMeshProUGUI : TMP_Text
