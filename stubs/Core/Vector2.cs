@@ -2,12 +2,11 @@
  * Stand-in for the engine's Vector2: a 2-D float vector.
  */
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
     [Serializable]
-    public struct Vector2 : IEquatable<Vector2>, IFormattable
+    public struct Vector2
     {
         public float x;
         public float y;
@@ -35,17 +34,5 @@ namespace UnityEngine
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-
-        public bool Equals(Vector2 other) => x.Equals(other.x) && y.Equals(other.y);
-        public override bool Equals(object other) => other is Vector2 v && Equals(v);
-        public override int GetHashCode() => HashCode.Combine(x, y);
-        public override string ToString() => ToString(null, null);
-
-        public string ToString(string format, IFormatProvider provider)
-        {
-            format = string.IsNullOrEmpty(format) ? "F2" : format;
-            provider ??= CultureInfo.InvariantCulture.NumberFormat;
-            return "(" + x.ToString(format, provider) + ", " + y.ToString(format, provider) + ")";
-        }
     }
 }

@@ -22,7 +22,6 @@ namespace UnityEngine
 
         public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
         public override int GetHashCode() => id;
-        public override string ToString() => destroyed ? "null" : name + " (" + GetType().FullName + ")";
 
         // Destruction happens at the end of the current frame (Engine.Step).
         public static void Destroy(Object obj) => Engine.Doom(obj);
