@@ -1,27 +1,18 @@
 /*
- * Stand-in for the engine's interface roots: Canvas, CanvasGroup, CanvasScaler and
- * GraphicRaycaster hold their settings; nothing is drawn.
+ * Stand-in for the engine's interface roots: Canvas, CanvasScaler and GraphicRaycaster hold
+ * their settings; nothing is drawn.
  */
 namespace UnityEngine
 {
     public enum RenderMode
     {
-        ScreenSpaceOverlay,
-        ScreenSpaceCamera,
-        WorldSpace
+        ScreenSpaceOverlay
     }
 
     public sealed class Canvas : Behaviour
     {
         public RenderMode renderMode { get; set; }
         public int sortingOrder { get; set; }
-    }
-
-    public sealed class CanvasGroup : Behaviour
-    {
-        public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 }
 
@@ -31,13 +22,11 @@ namespace UnityEngine.UI
     {
         public enum ScaleMode
         {
-            ConstantPixelSize,
-            ScaleWithScreenSize,
-            ConstantPhysicalSize
+            ScaleWithScreenSize
         }
 
         public ScaleMode uiScaleMode { get; set; }
-        public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
+        public Vector2 referenceResolution { get; set; }
         public float matchWidthOrHeight { get; set; }
     }
 

@@ -6,23 +6,11 @@ namespace UnityEngine
 {
     public enum TextAnchor
     {
-        UpperLeft,
-        UpperCenter,
-        UpperRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        LowerLeft,
-        LowerCenter,
-        LowerRight
+        UpperCenter
     }
 
     public class RectOffset
     {
-        public RectOffset()
-        {
-        }
-
         public RectOffset(int left, int right, int top, int bottom)
         {
             this.left = left;
@@ -42,27 +30,25 @@ namespace UnityEngine.UI
 {
     public sealed class LayoutElement : Behaviour
     {
-        public float minWidth { get; set; } = -1f;
-        public float minHeight { get; set; } = -1f;
-        public float preferredWidth { get; set; } = -1f;
-        public float preferredHeight { get; set; } = -1f;
-        public float flexibleWidth { get; set; } = -1f;
-        public float flexibleHeight { get; set; } = -1f;
+        public float minWidth { get; set; }
+        public float preferredWidth { get; set; }
+        public float preferredHeight { get; set; }
+        public float flexibleWidth { get; set; }
     }
 
     public abstract class LayoutGroup : Behaviour
     {
-        public RectOffset padding { get; set; } = new RectOffset();
+        public RectOffset padding { get; set; }
         public TextAnchor childAlignment { get; set; }
     }
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         public float spacing { get; set; }
-        public bool childForceExpandWidth { get; set; } = true;
-        public bool childForceExpandHeight { get; set; } = true;
-        public bool childControlWidth { get; set; } = true;
-        public bool childControlHeight { get; set; } = true;
+        public bool childForceExpandWidth { get; set; }
+        public bool childForceExpandHeight { get; set; }
+        public bool childControlWidth { get; set; }
+        public bool childControlHeight { get; set; }
     }
 
     public sealed class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
@@ -77,12 +63,9 @@ namespace UnityEngine.UI
     {
         public enum FitMode
         {
-            Unconstrained,
-            MinSize,
             PreferredSize
         }
 
-        public FitMode horizontalFit { get; set; }
         public FitMode verticalFit { get; set; }
     }
 }

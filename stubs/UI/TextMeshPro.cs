@@ -11,36 +11,26 @@ namespace TMPro
     public enum FontStyles
     {
         Normal = 0,
-        Bold = 1,
-        Italic = 2
+        Bold = 1
     }
 
     public enum TextAlignmentOptions
     {
-        TopLeft,
-        Top,
-        TopRight,
-        Left,
-        Center,
-        Right,
-        BottomLeft,
-        Bottom,
-        BottomRight
+        Center
     }
 
     public enum TextWrappingModes
     {
-        NoWrap,
         Normal
     }
 
     public abstract class TMP_Text : Graphic
     {
         public string text { get; set; } = "";
-        public float fontSize { get; set; } = 36f;
+        public float fontSize { get; set; }
         public FontStyles fontStyle { get; set; }
-        public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
-        public TextWrappingModes textWrappingMode { get; set; } = TextWrappingModes.Normal;
+        public TextAlignmentOptions alignment { get; set; }
+        public TextWrappingModes textWrappingMode { get; set; }
     }
 
     public sealed class TextMeshProUGUI : TMP_Text
