@@ -95,8 +95,7 @@ namespace VideUnDesert.UI
                 load.text = $"{NumberFormat.Liters(liters)} / {NumberFormat.Liters(Game.CapacityLiters)}";
             }
             if (status != null) status.text = StatusLine;
-            bool broom = config != null && config.broom != null && state.toolId == config.broom.id
-                         && EndingState.Stage == EndingState.Playing && !GrandSweep.Running;
+            bool broom = Game.CurrentTool?.kind == ToolKind.Sweep && EndingState.Stage == EndingState.Playing && !GrandSweep.Running;
             if (toast != null) toast.text = toastTimer > 0f ? toastText : broom ? config.broomHint : string.Empty;
         }
     }
