@@ -122,6 +122,7 @@ namespace VideUnDesert.Tests
             Assert.Subset(lines, Config.beats.SelectMany(b => b.lines).Select(l => l.text).ToHashSet());
             Assert.DoesNotContain(lines, Game.Config.merchant.wake.Contains);
             Assert.Equal(EndingState.Seen, EndingState.Stage);
+            Assert.False(Play.Find<ShopPanel>().IsOpen);
             Assert.Equal(money + Config.lastGrainSous, Game.State.money);
             Assert.True(Director.Input.GameplayEnabled);
             Play.Clean();

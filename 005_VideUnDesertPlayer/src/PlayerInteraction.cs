@@ -111,7 +111,7 @@ namespace VideUnDesert.Player
             if (EndingState.Stage == EndingState.Seen && !EndingDirector.Active) Merchant.Instance.Greet();
             if (Marcel.CanLevelUp && Marcel.LevelUp()) Merchant.Instance.Say(Game.Config.marcel.levelUp);
             ShopPanel shop = FindAnyObjectByType<ShopPanel>();
-            if (shop != null) shop.Open();
+            if (shop != null && !EndingDirector.Busy) shop.Open();
         }
     }
 }
