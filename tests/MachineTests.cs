@@ -47,6 +47,17 @@ namespace VideUnDesert.Tests
             Assert.False(vehicle.Driving);
             Vector3 door = vehicle.transform.position - machine.ExitPosition;
             Assert.True(new Vector2(door.x, door.z).magnitude < 0.5f);
+
+            // A machine destroyed under the player lets them out where they sit, on their own feet.
+            Commands.Press("E");
+            Assert.True(vehicle.Driving);
+            Commands.Wait(1f);
+            Vector3 seat = vehicle.transform.position;
+            Object.Destroy(machine.gameObject);
+            Commands.Wait(0.1f);
+            Assert.False(vehicle.Driving);
+            Assert.True(Play.Find<PlayerMotor>().enabled);
+            Assert.True(Vector3.Distance(seat, vehicle.transform.position) < 0.5f);
             Play.Clean();
         }
 

@@ -169,8 +169,9 @@ namespace VideUnDesert.Player
             machine.SetEngine(false);
             vehicleCamera.Priority = 0;
 
-            // Out at the machine's door, turned to face the machine
-            var door = machine.ExitPosition;
+            // Out at the machine's door, turned to face the machine; where the machine is gone,
+            // out where the player sits, facing ahead
+            var door = machine != null ? machine.ExitPosition : transform.position;
             // The controller and motor come back first, so Teleport can move the player to the
             // door and ground them there.
             GetComponent<CharacterController>().enabled = true;
@@ -178,7 +179,7 @@ namespace VideUnDesert.Player
             motor.Teleport(door);
             look.enabled = true;
             feel.enabled = true;
-            var bearing = machine.transform.position - door;
+            var bearing = machine != null ? machine.transform.position - door : transform.forward;
             // Atan2 of x over z gives the yaw to the machine, with 0 along +z; the 8 is the pitch
             // passed to LookAt.
             look.LookAt(Mathf.Atan2(bearing.x, bearing.z) * Mathf.Rad2Deg, 8f);

@@ -1,6 +1,7 @@
 /*
  * Stand-in for the engine's Component (a part of a GameObject) and Behaviour (a component that
- * can be enabled; enabling and disabling run OnEnable/OnDisable once it is awake and active).
+ * can be enabled; enabling and disabling run OnEnable/OnDisable once it is awake and active). A
+ * destroyed component's transform throws MissingReferenceException, as in the engine.
  */
 namespace UnityEngine
 {
@@ -10,7 +11,7 @@ namespace UnityEngine
         internal bool awoken, pending;
 
         public GameObject gameObject => go;
-        public Transform transform => go.transform;
+        public Transform transform => destroyed ? throw new MissingReferenceException($"The object of type '{GetType().Name}' has been destroyed but you are still trying to access it.") : go.transform;
         public override string name { get => go.name; set => go.name = value; }
 
         public T GetComponent<T>() => go.GetComponent<T>();
@@ -44,5 +45,10 @@ namespace UnityEngine
         internal virtual void OnLive(bool on)
         {
         }
+    }
+
+    public class MissingReferenceException : System.Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 }
