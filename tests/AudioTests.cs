@@ -92,6 +92,10 @@ namespace VideUnDesert.Tests
             Assert.Equal(0.32f, nuit.volume, 4);
             Assert.Equal((true, 24f), (nuit.isPlaying, AudioManager.LoopLength("nuit")));
             Assert.DoesNotContain(AudioManager.Instance.GetComponentsInChildren<AudioSource>(), a => a.name == "Boucle maree");
+            // The ambience slider reaches the running loop: 0.5 × 0.8 × 0.4.
+            AudioManager.Instance.SetVolume(AudioChannel.Ambience, 0.4f);
+            Engine.Run(0.1f);
+            Assert.Equal(0.16f, nuit.volume, 4);
             AudioManager.StopLoops();
             Engine.Run(0.2f);
             Assert.Equal((0f, false), (nuit.volume, nuit.isPlaying));

@@ -48,6 +48,11 @@ namespace VideUnDesert.Audio
         /// so Update moves source volume straight to it.
         /// </summary>
         private readonly Dictionary<string, float> loopTargets = new Dictionary<string, float>();
+        /// <summary>
+        /// Each loop's caller volume × cue volume, 0 once turned off, so ApplyVolumes can rebuild
+        /// the targets when a channel gain changes without a mixer.
+        /// </summary>
+        private readonly Dictionary<string, float> loopLevels = new Dictionary<string, float>();
 
 
         public static AudioManager Instance { get; private set; }
@@ -162,7 +167,14 @@ namespace VideUnDesert.Audio
                 // made mid-fade keeps the fade's current proportion.
                 musicSource.volume = musicCueVolume * musicLevel * gains[0];
                 musicOut.volume = musicOutVolume * musicOutLevel * gains[0];
-                voiceSource.volume = gains[2];
+                voiceSource.volume = voiceCueVolume * gains[2];
+                // Running loops are retargeted to the new gain; one paused at a gain of 0 plays
+                // again.
+                foreach (string id in loopKeys)
+                {
+                    loopTargets[id] = loopLevels[id] * Gain(library.Find(id).channel);
+                    if (loopTargets[id] > 0f && !loops[id].isPlaying) loops[id].Play();
+                }
             }
         }
 
@@ -245,6 +257,7 @@ namespace VideUnDesert.Audio
             voiceSource.outputAudioMixerGroup = voiceGroup;
             voiceSource.spatialBlend = 0f;
             // Le volume de la cue s'applique aussi à la voix.
+            voiceCueVolume = cue.volume;
             voiceSource.volume = cue.volume * Gain(AudioChannel.Voice);
             voiceSource.Play();
             // This is the clip's nominal length in seconds; the voice source's pitch is never
@@ -278,6 +291,8 @@ namespace VideUnDesert.Audio
         /// incoming value across when it swaps sources.
         /// </summary>
         private float musicCueVolume = 1f, musicOutVolume = 1f;
+        /// <summary>The cue volume of the last voice line, kept when ApplyVolumes sets the voice gain.</summary>
+        private float voiceCueVolume = 1f;
         private string musicId;
         /// <summary>
         /// Fade positions from 0 to 1, multiplied by cue volume and channel gain to give each music
@@ -415,7 +430,7 @@ namespace VideUnDesert.Audio
         {
             if (Instance == null) return;
             // Only the targets change here; Update ramps each source down and then pauses it.
-            foreach (string id in Instance.loopKeys) Instance.loopTargets[id] = 0f;
+            foreach (string id in Instance.loopKeys) Instance.loopTargets[id] = Instance.loopLevels[id] = 0f;
         }
 
         /// <summary>
@@ -470,7 +485,8 @@ namespace VideUnDesert.Audio
             AudioCue playing = library.Find(id);
             // For example, a volume of 0.5 on a cue at 0.8 gives a target of 0.4 with a mixer, or
             // 0.32 without one when ambience sits at 0.8.
-            float target = on ? volume * playing.volume * Gain(playing.channel) : 0f;
+            loopLevels[id] = on ? volume * playing.volume : 0f;
+            float target = loopLevels[id] * Gain(playing.channel);
             loopTargets[id] = target;
             if (on) s.pitch = pitch;
             // Re-enabling a loop that is already running only retargets its volume and never
