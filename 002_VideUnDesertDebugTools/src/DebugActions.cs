@@ -142,7 +142,7 @@ namespace VideUnDesert.DebugTools
                     bookRead = keep.bookRead,
                     playSeconds = keep.playSeconds,
                     workers = keep.workers,
-                    hasFlag = keep.flagPlanted,
+                    hasFlag = keep.hasFlag,
                     flagPlanted = keep.flagPlanted,
                     flagX = keep.flagX,
                     flagZ = keep.flagZ,
@@ -1628,11 +1628,18 @@ namespace VideUnDesert.DebugTools
             // The camera is detached from the target before the target is released.
             lens.targetTexture = null;
             // Written synchronously to the given path; the folder must already exist.
-            File.WriteAllBytes(path, image.EncodeToPNG());
-            RenderTexture.ReleaseTemporary(target2);
-            // The texture and the rig are destroyed so repeated shots leave nothing behind.
-            UnityEngine.Object.Destroy(image);
-            UnityEngine.Object.Destroy(rigObject);
+            try
+            {
+                File.WriteAllBytes(path, image.EncodeToPNG());
+            }
+            finally
+            {
+                // Released and destroyed even when the write fails, so repeated shots leave nothing
+                // behind.
+                RenderTexture.ReleaseTemporary(target2);
+                UnityEngine.Object.Destroy(image);
+                UnityEngine.Object.Destroy(rigObject);
+            }
             return path;
         }
 
@@ -2171,7 +2178,9 @@ namespace VideUnDesert.DebugTools
                 Screenshot($"{prefix}_{i}.png", 1);
                 if (aerial)
                 {
-                    AerialShot($"{prefix}_air_{i}.png", position, target, fieldOfView);
+                    // A failed write ends the run, so it is no longer counted.
+                    try { AerialShot($"{prefix}_air_{i}.png", position, target, fieldOfView); }
+                    catch { bursting--; throw; }
                 }
                 // No wait after the last capture.
                 if (i < count)

@@ -136,7 +136,8 @@ namespace VideUnDesert.DebugTools
                 view.fieldOfView = Mathf.Lerp(fromFov, toFov, t);
 
                 yield return null;
-                time += Time.deltaTime;
+                // The last frame is held to seconds, so the end pose is always set.
+                time = time < seconds ? Mathf.Min(time + Time.deltaTime, seconds) : time + Time.deltaTime;
             }
 
             move = null;
@@ -174,7 +175,8 @@ namespace VideUnDesert.DebugTools
                 view.fieldOfView = fov;
 
                 yield return null;
-                time += Time.deltaTime;
+                // The last frame is held to seconds, so the end pose is always set.
+                time = time < seconds ? Mathf.Min(time + Time.deltaTime, seconds) : time + Time.deltaTime;
             }
 
             move = null;
@@ -202,7 +204,8 @@ namespace VideUnDesert.DebugTools
                 float t = Smooth(seconds <= 0f ? 1f : time / seconds);
                 look.LookAt(Mathf.Lerp(fromPan, toPan, t), Mathf.Lerp(fromTilt, toTilt, t));
                 yield return null;
-                time += Time.deltaTime;
+                // The last frame is held to seconds, so the end pose is always set.
+                time = time < seconds ? Mathf.Min(time + Time.deltaTime, seconds) : time + Time.deltaTime;
             }
 
             move = null;
