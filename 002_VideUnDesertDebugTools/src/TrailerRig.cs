@@ -105,6 +105,13 @@ namespace VideUnDesert.DebugTools
             return t * t * (3f - 2f * t);
         }
 
+        /// <summary>A move's clock one frame on; the last frame is held to seconds, so the end pose
+        /// is always set.</summary>
+        private static float Advance(float time, float seconds)
+        {
+            return time < seconds ? Mathf.Min(time + Time.deltaTime, seconds) : time + Time.deltaTime;
+        }
+
         /// <summary>Un plan de caméra, linéaire ou lissé : caméra, cible et champ de vision arrivent ensemble.</summary>
         public static string Fly(Vector3 fromPosition, Vector3 toPosition, Vector3 fromTarget, Vector3 toTarget, float fromFov, float toFov, float seconds, bool eased)
         {
@@ -136,8 +143,7 @@ namespace VideUnDesert.DebugTools
                 view.fieldOfView = Mathf.Lerp(fromFov, toFov, t);
 
                 yield return null;
-                // The last frame is held to seconds, so the end pose is always set.
-                time = time < seconds ? Mathf.Min(time + Time.deltaTime, seconds) : time + Time.deltaTime;
+                time = Advance(time, seconds);
             }
 
             move = null;
@@ -175,8 +181,7 @@ namespace VideUnDesert.DebugTools
                 view.fieldOfView = fov;
 
                 yield return null;
-                // The last frame is held to seconds, so the end pose is always set.
-                time = time < seconds ? Mathf.Min(time + Time.deltaTime, seconds) : time + Time.deltaTime;
+                time = Advance(time, seconds);
             }
 
             move = null;
@@ -204,8 +209,7 @@ namespace VideUnDesert.DebugTools
                 float t = Smooth(seconds <= 0f ? 1f : time / seconds);
                 look.LookAt(Mathf.Lerp(fromPan, toPan, t), Mathf.Lerp(fromTilt, toTilt, t));
                 yield return null;
-                // The last frame is held to seconds, so the end pose is always set.
-                time = time < seconds ? Mathf.Min(time + Time.deltaTime, seconds) : time + Time.deltaTime;
+                time = Advance(time, seconds);
             }
 
             move = null;
