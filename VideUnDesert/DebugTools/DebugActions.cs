@@ -1152,7 +1152,7 @@ namespace VideUnDesert.DebugTools
                 return "Le coup de balai est en cours.";
             }
             // Only a full desert at stage 0 can be thinned.
-            if (EndingState.Stage != 0)
+            if (EndingState.Stage != EndingState.Playing)
             {
                 return "Le désert est déjà balayé : « Remettre tout le sable » pour repartir d'un désert plein.";
             }
@@ -1221,7 +1221,7 @@ namespace VideUnDesert.DebugTools
                 return "La fin est déjà en cours : « Scène suivante » pour avancer.";
             }
             // a desert already swept is kept, not swept again
-            if (EndingState.Stage == 0)
+            if (EndingState.Stage == EndingState.Playing)
             {
                 Sweep(field);
                 SettleSite(1.5f);
@@ -1274,7 +1274,7 @@ namespace VideUnDesert.DebugTools
             {
                 director.FinishAll();
             }
-            if (EndingState.Stage == 0)
+            if (EndingState.Stage == EndingState.Playing)
             {
                 // Sweeping only at stage 0 means a desert already swept is not counted twice.
                 Sweep(field);
@@ -1308,7 +1308,7 @@ namespace VideUnDesert.DebugTools
             }
             // A full desert is swept and settled first, so the receipt is drawn from a finished
             // ledger.
-            if (EndingState.Stage == 0)
+            if (EndingState.Stage == EndingState.Playing)
             {
                 Sweep(field);
                 SettleSite(1.5f);
@@ -1333,7 +1333,7 @@ namespace VideUnDesert.DebugTools
             {
                 return "Indisponible ici.";
             }
-            if (EndingState.Stage != 2)
+            if (EndingState.Stage != EndingState.Seen)
             {
                 return "La fin n'a pas encore été vue : « Jouer la fin » ou « Après la fin » d'abord.";
             }
@@ -1374,7 +1374,7 @@ namespace VideUnDesert.DebugTools
             string logged = config.skipHoursText.Replace(config.hourToken, config.Clock(day.Hour));
             // At stage 2 only the logged line is returned; before it, the coming-back note is
             // appended.
-            return EndingState.Stage == 2
+            return EndingState.Stage == EndingState.Seen
                 ? logged
                 : $"{logged} {config.skipHoursBack}";
         }

@@ -125,8 +125,8 @@ namespace VideUnDesert.Player
 
         public void Enter()
         {
-            // No entry while EndingState.Stage is 1, or while already driving.
-            if (Driving || EndingState.Stage == 1) return;
+            // No entry while EndingState.Stage is OneGrain, or while already driving.
+            if (Driving || EndingState.Stage == EndingState.OneGrain) return;
             machine = Excavator.Instance;
             if (machine == null || !machine.Present) return;
 

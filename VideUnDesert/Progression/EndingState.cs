@@ -57,11 +57,11 @@ namespace VideUnDesert.Progression
             Game.Config != null ? Game.Config.ending : null;
 
         public static int Stage => Game.State.endingStage;
-        public static bool Stopped => Stage >= 1;
+        public static bool Stopped => Stage >= OneGrain;
 
         /// <summary>L'étape que montre la scène seule, au masque près.</summary>
-        public static int ShownStage => OneGrainLook && Stage >= 2 ? 1 : Stage;
-        public static double ShownRemaining => OneGrainLook && Stage >= 2 ? 1d : Game.RemainingGrains;
+        public static int ShownStage => OneGrainLook && Stage >= Seen ? OneGrain : Stage;
+        public static double ShownRemaining => OneGrainLook && Stage >= Seen ? 1d : Game.RemainingGrains;
 
         /// <summary>Le temps de travail : figé à la fin, en direct avant.</summary>
         public static float WorkSeconds =>
@@ -80,7 +80,7 @@ namespace VideUnDesert.Progression
             get
             {
                 var cfg = Config;
-                return cfg != null && (Stage >= 1 || Game.EmptiedRatio >= cfg.broomShowRatio);
+                return cfg != null && (Stage >= OneGrain || Game.EmptiedRatio >= cfg.broomShowRatio);
             }
         }
 
@@ -91,7 +91,7 @@ namespace VideUnDesert.Progression
             {
                 var cfg = Config;
                 if (cfg == null) return false;
-                if (Stage >= 1 || Game.EmptiedRatio >= cfg.sweepRatio) return true;
+                if (Stage >= OneGrain || Game.EmptiedRatio >= cfg.sweepRatio) return true;
                 // Third route: the field volume is at or under sweepVolumeShare of the target
                 // volume, 5 percent by default.
                 return FieldVolume <=

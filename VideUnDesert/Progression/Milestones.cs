@@ -109,9 +109,9 @@ namespace VideUnDesert.Progression
 
             // The ending stages build on each other, so stage 2 notes both labels in the same pass
             // if the first was not noted yet.
-            if (state.endingStage >= 1)
+            if (state.endingStage >= EndingState.OneGrain)
                 changed |= Note("Désert balayé");
-            if (state.endingStage >= 2)
+            if (state.endingStage >= EndingState.Seen)
                 changed |= Note("Fin vue");
 
             if (changed)
