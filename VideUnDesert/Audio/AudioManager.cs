@@ -165,9 +165,9 @@ namespace VideUnDesert.Audio
             {
                 // Music volume is rebuilt from cue volume × fade level × channel gain, so a change
                 // made mid-fade keeps the fade's current proportion.
-                musicSource.volume = musicCueVolume * musicLevel * gains[0];
-                musicOut.volume = musicOutVolume * musicOutLevel * gains[0];
-                voiceSource.volume = voiceCueVolume * gains[2];
+                musicSource.volume = musicCueVolume * musicLevel * gains[(int)AudioChannel.Music];
+                musicOut.volume = musicOutVolume * musicOutLevel * gains[(int)AudioChannel.Music];
+                voiceSource.volume = voiceCueVolume * gains[(int)AudioChannel.Voice];
                 // Running loops are retargeted to the new gain; one paused at a gain of 0 plays
                 // again.
                 foreach (string id in loopKeys)

@@ -199,7 +199,7 @@ namespace VideUnDesert.DebugTools
             SaveGame.Suppressed = true;
             // The scene load comes last, after every flag; the new state goes live at the black of
             // the fade, once the old scene has stopped, so nothing it makes reaches the new state.
-            ScreenFade.Load("Game", atBlack);
+            ScreenFade.Load(SceneNames.Game, atBlack);
         }
 
         /// <summary>
@@ -1302,7 +1302,7 @@ namespace VideUnDesert.DebugTools
             {
                 return "Le coup de balai est en cours.";
             }
-            if (director.Running && director.Beat == "recu")
+            if (director.Running && director.Beat == EndingConfig.Recu)
             {
                 return "Le reçu est déjà à l'écran.";
             }
@@ -1314,7 +1314,7 @@ namespace VideUnDesert.DebugTools
                 SettleSite(1.5f);
             }
             // JumpTo returning false is read as an open panel blocking it.
-            if (!director.JumpTo("recu"))
+            if (!director.JumpTo(EndingConfig.Recu))
             {
                 return "Impossible pour l'instant : fermer d'abord le panneau ouvert.";
             }
@@ -1832,31 +1832,31 @@ namespace VideUnDesert.DebugTools
             }
             // Each beat name maps to its own scene type, whose Phase is returned; an unknown beat
             // gives an empty string. BurstOnPhase compares against these strings.
-            if (director.Beat == "grain")
+            if (director.Beat == EndingConfig.Grain)
             {
                 return director.Scene<BeatGrain>().Phase;
             }
-            if (director.Beat == "heure")
+            if (director.Beat == EndingConfig.Heure)
             {
                 return director.Scene<BeatHeure>().Phase;
             }
-            if (director.Beat == "tournee")
+            if (director.Beat == EndingConfig.Tournee)
             {
                 return director.Scene<BeatTournee>().Phase;
             }
-            if (director.Beat == "maree")
+            if (director.Beat == EndingConfig.Maree)
             {
                 return director.Scene<BeatMaree>().Phase;
             }
-            if (director.Beat == "nuit")
+            if (director.Beat == EndingConfig.Nuit)
             {
                 return director.Scene<BeatNuit>().Phase;
             }
-            if (director.Beat == "recu")
+            if (director.Beat == EndingConfig.Recu)
             {
                 return director.Scene<BeatRecu>().Phase;
             }
-            if (director.Beat == "reveil")
+            if (director.Beat == EndingConfig.Reveil)
             {
                 return director.Scene<BeatReveil>().Phase;
             }
@@ -1997,7 +1997,7 @@ namespace VideUnDesert.DebugTools
                  + $"alpha={(veil != null ? veil.LineAlpha.ToString("0.00") : "-")} "
                  + $"invite « {(director.PromptShown ? director.PromptText : "")} » "
                  + $"| immobile={night.Idle:0} s rappels={night.Reminders} redites={night.Repeats} scellés={night.Seals} "
-                 + $"passable={(director.Running && director.BeatIndex >= 0 && (director.Beat != "nuit" || !night.Interactive))} "
+                 + $"passable={(director.Running && director.BeatIndex >= 0 && (director.Beat != EndingConfig.Nuit || !night.Interactive))} "
                  + $"| palier={EndingState.Stage} musique={AudioManager.MusicId ?? "aucune"} "
                  + $"boucles: {loops}"
                  + $"(nuit {(world != null ? world.NightSound.ToString("0.00") : "-")}, "

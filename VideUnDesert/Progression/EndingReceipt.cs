@@ -38,7 +38,7 @@ namespace VideUnDesert.Progression
         public float seconds;
 
         // D'où viennent les grains qui ont fini dans l'œil, en grains.
-        public readonly long[] sources = new long[6];
+        public readonly long[] sources = new long[Sources];
 
         public long Sum
         {
@@ -75,7 +75,7 @@ namespace VideUnDesert.Progression
             receipt.sources[Industry] = Whole(state.industryGrains, remaining);
             receipt.sources[Broom] = Whole(state.broomGrains, remaining);
             long sum = 0L;
-            for (int i = 0; i < 6; i++) sum += receipt.sources[i];
+            for (int i = 0; i < Sources; i++) sum += receipt.sources[i];
             // Each source is capped on its own, so together they can still exceed remaining. The
             // loop takes the excess from the largest line on each pass. With remaining 9, hand 5
             // and crew 6, crew drops to 4 and the lines sum to 9.
@@ -83,7 +83,7 @@ namespace VideUnDesert.Progression
             while (offset > 0L)
             {
                 int index = 0;
-                for (int i = 1; i < 6; i++) if (receipt.sources[i] > receipt.sources[index]) index = i;
+                for (int i = 1; i < Sources; i++) if (receipt.sources[i] > receipt.sources[index]) index = i;
                 long reduce = Math.Min(offset, receipt.sources[index]);
                 // The loop stops once the largest line is zero, which happens only when there is
                 // nothing left to trim.
