@@ -1612,13 +1612,13 @@ namespace VideUnDesert.DebugTools
             // view.
             rigObject.AddComponent<UniversalAdditionalCameraData>().renderPostProcessing = true;
             // A temporary 1920 × 1080 target with a 24-bit depth buffer, released after the read.
-            RenderTexture target2 = RenderTexture.GetTemporary(1920, 1080, 24, RenderTextureFormat.ARGB32, RenderTextureReadWrite.sRGB);
-            lens.targetTexture = target2;
+            RenderTexture renderTexture = RenderTexture.GetTemporary(1920, 1080, 24, RenderTextureFormat.ARGB32, RenderTextureReadWrite.sRGB);
+            lens.targetTexture = renderTexture;
             lens.Render();
             // ReadPixels reads from the active render texture, so the current one is saved and put
             // back afterward.
             RenderTexture previous = RenderTexture.active;
-            RenderTexture.active = target2;
+            RenderTexture.active = renderTexture;
             // RGB24 without mipmaps matches the PNG written below; the size must match the
             // rectangle read.
             Texture2D image = new Texture2D(1920, 1080, TextureFormat.RGB24, false);
@@ -1636,7 +1636,7 @@ namespace VideUnDesert.DebugTools
             {
                 // Released and destroyed even when the write fails, so repeated shots leave nothing
                 // behind.
-                RenderTexture.ReleaseTemporary(target2);
+                RenderTexture.ReleaseTemporary(renderTexture);
                 UnityEngine.Object.Destroy(image);
                 UnityEngine.Object.Destroy(rigObject);
             }

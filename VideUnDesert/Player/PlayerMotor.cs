@@ -105,10 +105,10 @@ namespace VideUnDesert.Player
             var field = SandField.Instance;
             if (field == null || !field.Ready || !controller.enabled) return;
             offset.y = 0;
-            var origin = transform.position + offset;
+            var destination = transform.position + offset;
             // On the ground the offset also climbs or drops to the height at the destination; in
             // the air it stays level.
-            if (Grounded) offset.y = field.SampleHeight(origin) - transform.position.y;
+            if (Grounded) offset.y = field.SampleHeight(destination) - transform.position.y;
             controller.Move(offset);
         }
 

@@ -104,10 +104,10 @@ namespace VideUnDesert.Player
             float dt = Time.deltaTime;
             // The floor of 0.05 s guards against a zero duration.
             if (useTimer > 0f) useTimer = Mathf.Max(0f, useTimer - dt / Mathf.Max(0.05f, current.useDuration));
-            bool sweeping = tool != null && current.kind == ToolKind.Suction && (tool.Working || tool.Spool > 0.02f);
+            bool sucking = tool != null && current.kind == ToolKind.Suction && (tool.Working || tool.Spool > 0.02f);
             // While working, work aims at no less than 0.35, so the vacuum moves even at low
             // spool.
-            work = Mathf.MoveTowards(work, sweeping ? Mathf.Max(tool.Spool, tool.Working ? 0.35f : 0f) : 0f, dt * 7f);
+            work = Mathf.MoveTowards(work, sucking ? Mathf.Max(tool.Spool, tool.Working ? 0.35f : 0f) : 0f, dt * 7f);
             swap = Mathf.MoveTowards(swap, 0f, dt * 3.5f);
             // Lowering takes about 0.13 s and raising about 0.42 s.
             lowered = Mathf.MoveTowards(lowered, Lowered ? 1f : 0f, dt * (Lowered ? 8f : 2.4f));
@@ -160,9 +160,9 @@ namespace VideUnDesert.Player
                 // Negative blowback scales the charge pose and positive scales the use pose.
                 recoilPos = blowback < 0f ? current.chargePosition * -blowback : current.usePosition * blowback;
                 recoilEuler = blowback < 0f ? current.chargeEuler * -blowback : current.useEuler * blowback;
-                float worm = rest * rest * (3f - 2f * rest);
-                at = current.viewPosition + Vector3.Lerp(recoilPos, current.restPosition, worm);
-                turn = Quaternion.Euler(current.viewEuler) * Quaternion.Euler(Vector3.Lerp(recoilEuler, current.restEuler, worm));
+                float restBlend = rest * rest * (3f - 2f * rest);
+                at = current.viewPosition + Vector3.Lerp(recoilPos, current.restPosition, restBlend);
+                turn = Quaternion.Euler(current.viewEuler) * Quaternion.Euler(Vector3.Lerp(recoilEuler, current.restEuler, restBlend));
                 // Idle sway fades as blowback moves away from zero.
                 float weight = 1f - Mathf.Abs(blowback);
                 turn *= Quaternion.Euler(
@@ -187,9 +187,9 @@ namespace VideUnDesert.Player
             }
             // Lowering is weighted 1.5, so a full lower drops 0.525 units against 0.35 for a fresh
             // swap.
-            float putUp = Mathf.Max(swap * swap, lowered * lowered * 1.5f);
-            at += new Vector3(0f, -0.35f * putUp, -0.1f * putUp);
-            turn *= Quaternion.Euler(-40f * putUp, 0f, 0f);
+            float drop = Mathf.Max(swap * swap, lowered * lowered * 1.5f);
+            at += new Vector3(0f, -0.35f * drop, -0.1f * drop);
+            turn *= Quaternion.Euler(-40f * drop, 0f, 0f);
             instance.localPosition = Vector3.Lerp(instance.localPosition, at, blend);
             instance.localRotation = Quaternion.Slerp(instance.localRotation, turn, blend);
         }

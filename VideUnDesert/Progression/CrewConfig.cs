@@ -64,12 +64,12 @@ namespace VideUnDesert.Progression
             // This is strokes per load at three units each, sped up by digSpeed. The 0.1 floors
             // keep a zero setting from dividing by zero. With the defaults, ceil(60 / 6) = 10
             // strokes × 3 / 1.5 = 20 seconds.
-            float turns = Mathf.Ceil(loadLiters / Mathf.Max(0.1f, strokeLiters)) * 3f
+            float digSeconds = Mathf.Ceil(loadLiters / Mathf.Max(0.1f, strokeLiters)) * 3f
                            / Mathf.Max(0.1f, digSpeed);
             // A trip counts the dig, the distance once at walkSpeed and once at loadedSpeed, and a
             // fixed 2.2 s. At 10 m with the defaults that is 20 + 3.23 + 4 + 2.2 ≈ 29.4 s, or
             // about 2.04 liters per second.
-            float seconds = turns
+            float seconds = digSeconds
                 + walkMeters / walkSpeed + walkMeters / loadedSpeed
                 + 2.2f;
             return loadLiters / seconds;

@@ -101,8 +101,8 @@ namespace VideUnDesert.Progression
             for (int i = 0; i < state.delivered.Count; i++) distinct.Add(state.delivered[i]);
             for (int i = 0; i < state.held.Count; i++) distinct.Add(state.held[i]);
             int listed = config != null && config.finds != null && config.finds.finds != null ? config.finds.finds.Length : 0;
-            int found = config != null && config.ending != null && config.ending.findsTotal > 0 ? config.ending.findsTotal : listed;
-            receipt.findsTotal = Math.Max(1, found);
+            int findsTotal = config != null && config.ending != null && config.ending.findsTotal > 0 ? config.ending.findsTotal : listed;
+            receipt.findsTotal = Math.Max(1, findsTotal);
             receipt.finds = Math.Min(distinct.Count, receipt.findsTotal);
             receipt.orders = Math.Max(0, state.ordersDone);
             receipt.scarabs = Math.Max(0, state.scarabs);

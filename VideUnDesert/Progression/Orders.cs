@@ -228,11 +228,11 @@ namespace VideUnDesert.Progression
             // orderDelay.
             state.orderTimer = config.orderDelay;
 
-            var order_ = Create();
-            if (order_ == null)
+            var newOrder = Create();
+            if (newOrder == null)
                 return;    // nothing left to ask for: try again later, not every frame
-            list.Add(order_);
-            Added?.Invoke(order_);
+            list.Add(newOrder);
+            Added?.Invoke(newOrder);
         }
 
         /// <summary>

@@ -82,7 +82,7 @@ namespace VideUnDesert.Progression
             if (tool == null)
                 return 0;
 
-            double gpl = Game.Config.GrainsPerLiter;
+            double grainsPerLiter = Game.Config.GrainsPerLiter;
             // The manual tool uses the economy's fixed pick rate, already in grains, with no hand
             // bonus.
             if (tool.kind == ToolKind.Pick)
@@ -92,10 +92,10 @@ namespace VideUnDesert.Progression
             // A scoop gives liters per action times actions per second, so 0.5 L at 2 per second
             // is 1 L per second, then converted to grains with the bonus.
             if (tool.kind == ToolKind.Scoop)
-                return tool.litersPerAction * tool.actionsPerSecond * gpl * hand;
+                return tool.litersPerAction * tool.actionsPerSecond * grainsPerLiter * hand;
 
             // Every other kind digs continuously at its per-second rate.
-            return tool.litersPerSecond * gpl * hand;
+            return tool.litersPerSecond * grainsPerLiter * hand;
         }
 
         // Every offer, in buyable order: the tools, then the hauling, then the machines and the
