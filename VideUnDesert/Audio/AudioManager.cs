@@ -486,8 +486,7 @@ namespace VideUnDesert.Audio
             // For example, a volume of 0.5 on a cue at 0.8 gives a target of 0.4 with a mixer, or
             // 0.32 without one when ambience sits at 0.8.
             loopLevels[id] = on ? volume * playing.volume : 0f;
-            float target = loopLevels[id] * Gain(playing.channel);
-            loopTargets[id] = target;
+            loopTargets[id] = loopLevels[id] * Gain(playing.channel);
             if (on) s.pitch = pitch;
             // Re-enabling a loop that is already running only retargets its volume and never
             // restarts it.

@@ -14,7 +14,7 @@ namespace VideUnDesert.Core
         /// Runs at subsystem registration, before any scene loads, so a true left from an earlier
         /// play session is cleared.
         /// </summary>
-        [UnityEngine.RuntimeInitializeOnLoadMethod(UnityEngine.RuntimeInitializeLoadType.SubsystemRegistration)]
+        [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
         private static void ResetStatics()
         {
             MenuOpen = false;

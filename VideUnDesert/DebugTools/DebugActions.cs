@@ -1752,7 +1752,7 @@ namespace VideUnDesert.DebugTools
             // In the editor the path is relative to the working directory; in a build it is the
             // persistent data folder.
             string folder = Application.isEditor
-                ? Path.Combine("Docs/Screenshots")
+                ? "Docs/Screenshots"
                 : Application.persistentDataPath;
             // Named to the second, so two captures in the same second get the same name.
             return Path.Combine(folder, $"capture_{DateTime.Now:yyyyMMdd_HHmmss}.png");

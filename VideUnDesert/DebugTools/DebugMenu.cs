@@ -320,7 +320,7 @@ namespace VideUnDesert.DebugTools
 
             Label("DÉPLACEMENT ET TEMPS", 20f, summaryColor);
             Button("Aller au marchand", DebugActions.TeleportToMerchant);
-            Button("Aller au centre du désert", () => DebugActions.Teleport(UnityEngine.Vector3.zero));
+            Button("Aller au centre du désert", () => DebugActions.Teleport(Vector3.zero));
             // Each click flips fast, sends ×10 or ×1 to SetTimeScale and reports the new speed.
             Button("Vitesse ×10 / ×1", () => { fast = !fast; DebugActions.SetTimeScale(fast ? 10f : 1f); Say(fast ? "Le temps passe dix fois plus vite." : "Vitesse normale."); });
             Button("Vider 2 % du désert", () => DebugActions.RemoveShare(0.02f));

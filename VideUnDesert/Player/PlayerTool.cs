@@ -111,9 +111,7 @@ namespace VideUnDesert.Player
             if (tool != null)
             {
                 // Single fires once per press; every other kind repeats while the attack is held.
-                var held = tool.kind == ToolKind.Suction
-                         ? input.AttackHeld
-                         : tool.kind == ToolKind.Pick ? input.AttackPressed : input.AttackHeld;
+                var held = tool.kind == ToolKind.Pick ? input.AttackPressed : input.AttackHeld;
                 // The fan only counts as active with the battery not empty (when it uses energy)
                 // and at least one free grain of room.
                 var active = held && tool.kind == ToolKind.Suction

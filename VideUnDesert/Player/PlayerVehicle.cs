@@ -30,7 +30,7 @@ namespace VideUnDesert.Player
         [SerializeField] private CinemachineCamera vehicleCamera;
         [SerializeField] private Transform rig;
         [SerializeField] private CinemachineImpulseSource impulse;
-        [SerializeField] private VideUnDesert.Gameplay.GroundRing ring;
+        [SerializeField] private GroundRing ring;
         [SerializeField] private Color validColor = Color.white;
         [SerializeField] private Color invalidColor = Color.red;
 
@@ -116,10 +116,9 @@ namespace VideUnDesert.Player
         private void OnJolted(float force)
         {
             if (impulse == null || bound == null) return;
-            var seated = Driving;
             // On foot the shake falls off linearly. For example, at 7 m the share is 0.5, and at
             // 14 m or more it is zero.
-            var share = seated ? 1f : Mathf.Clamp01(1f - Vector3.Distance(transform.position, bound.transform.position) / 14f);
+            var share = Driving ? 1f : Mathf.Clamp01(1f - Vector3.Distance(transform.position, bound.transform.position) / 14f);
             if (share > 0f) impulse.GenerateImpulseWithForce(force * share);
         }
 

@@ -8,11 +8,7 @@ using UnityEngine;
 
 namespace VideUnDesert.Progression
 {
-    /// <summary>
-    /// CreateAssetMenuAttribute is the full name of the same attribute the other assets write as
-    /// CreateAssetMenu.
-    /// </summary>
-    [CreateAssetMenuAttribute(menuName = "Vide un désert/Répliques de l'équipe",
+    [CreateAssetMenu(menuName = "Vide un désert/Répliques de l'équipe",
         fileName = "CrewScript")]
     public sealed class CrewScript : ScriptableObject
     {

@@ -423,8 +423,7 @@ namespace VideUnDesert.Progression
             {
                 kind = (int)kind,
                 target = target,
-                start = Counted(kind) && kind != OrderKind.FullLoads ? Counter(kind)
-                      : kind == OrderKind.FullLoads ? 0 : Counter(kind),
+                start = kind == OrderKind.FullLoads ? 0 : Counter(kind),
                 sous = Economy.Nice(reward),
                 eclats = Mathf.Max(1, Mathf.RoundToInt((eclat + Mathf.Max(0, Marcel.Level - 2)) * Bonus.Get(Stat.EclatGain))),
                 timeLeft = timeLeft,

@@ -808,7 +808,7 @@ namespace VideUnDesert.Progression
     }
 
     /// <summary>Le mode d'emploi.</summary>
-    [CreateAssetMenuAttribute(menuName = "Vide un désert/Manuel", fileName = "GuideContent")]
+    [CreateAssetMenu(menuName = "Vide un désert/Manuel", fileName = "GuideContent")]
     public sealed class GuideContent : ScriptableObject
     {
         public string title = "Manuel";
@@ -916,7 +916,7 @@ namespace VideUnDesert.Progression
     }
 
     /// <summary>Les niveaux, les cadeaux et les commandes de Marcel.</summary>
-    [CreateAssetMenuAttribute(menuName = "Vide un désert/Marcel", fileName = "MarcelConfig")]
+    [CreateAssetMenu(menuName = "Vide un désert/Marcel", fileName = "MarcelConfig")]
     public sealed class MarcelConfig : ScriptableObject
     {
         /// <summary>
@@ -1197,7 +1197,7 @@ namespace VideUnDesert.Progression
             if (perk.kind == PerkKind.Eclats)
                 return "+ " + Math.Round(perk.amount * (1 + Level)).ToString() + " éclats";
             if (perk.kind == PerkKind.Money)
-                return "+ " + VideUnDesert.Core.NumberFormat.Short(Economy.SousPerMinute() * perk.amount) + " sous";
+                return "+ " + NumberFormat.Short(Economy.SousPerMinute() * perk.amount) + " sous";
             return perk.description;
         }
     }
