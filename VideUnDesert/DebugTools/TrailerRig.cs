@@ -13,7 +13,7 @@ using VideUnDesert.Player;
 namespace VideUnDesert.DebugTools
 {
     /// <summary>
-    /// Caméra de bande-annonce : capture d'images á cadence fixe et mouvements
+    /// Caméra de bande-annonce : capture d'images à cadence fixe et mouvements
     /// de caméra scriptés (vol, orbite, panoramique).
     /// </summary>
     public sealed class TrailerRig : MonoBehaviour
@@ -54,7 +54,7 @@ namespace VideUnDesert.DebugTools
             return instance;
         }
 
-        /// <summary>Capture frames images, á fps images par seconde de jeu.</summary>
+        /// <summary>Capture frames images, à fps images par seconde de jeu.</summary>
         public static string Record(string folder, int frames, int fps)
         {
             // A second call while recording is refused with "busy". Otherwise it returns at once,
@@ -72,7 +72,7 @@ namespace VideUnDesert.DebugTools
             captured = 0;
             wanted = frames;
 
-            // Time.captureFramerate fixe le pas du temps de jeu á fps images par
+            // Time.captureFramerate fixe le pas du temps de jeu à fps images par
             // seconde, sans jamais sauter de plan.
             Time.captureFramerate = fps;
             // With frames at zero the loop never runs, and the rate lock is released straight

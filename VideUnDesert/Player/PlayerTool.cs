@@ -110,7 +110,7 @@ namespace VideUnDesert.Player
 
             if (tool != null)
             {
-                // Single fires once per press; every other kind repeats while the attack is held.
+                // The pick fires once per press; every other kind repeats while the attack is held.
                 var held = tool.kind == ToolKind.Pick ? input.AttackPressed : input.AttackHeld;
                 // The fan only counts as active with the battery not empty (when it uses energy)
                 // and at least one free grain of room.
@@ -239,7 +239,7 @@ namespace VideUnDesert.Player
 
             if (tool.kind == ToolKind.Pick)
             {
-                // Single always yields exactly one grain, with 0.08 s between grains.
+                // The pick always yields exactly one grain, with 0.08 s between grains.
                 state.singleGrains += 1;
                 grains = 1;
                 cooldown = 0.08f;
@@ -259,7 +259,7 @@ namespace VideUnDesert.Player
                     if (tool.energyPerSecond > 0)
                     {
                         if (state.battery <= 0f) { Refuse(ToolFeedback.NoBattery, tool); return; }
-                        // Drain is scaled so a full battery lasts batterySeconds × Stamina bonus ÷
+                        // Drain is scaled so a full battery lasts batterySeconds × Battery bonus ÷
                         // energyPerSecond. For example, with 60, 1 and 1 it lasts 60 s.
                         state.battery = Mathf.Max(0f, state.battery - tool.energyPerSecond * dt
                             / (Game.Config.economy.batterySeconds * Bonus.Get(Stat.Battery)));

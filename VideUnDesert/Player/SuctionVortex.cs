@@ -4,7 +4,7 @@
  * normalized life. It places each live mote on a spiral from a smoothed ground point up to the
  * tool tip, then writes the live ones into two ParticleSystems with SetParticles. The same pass
  * publishes the suction point and an eased power as global shader values, switching to the tool's
- * position and charge while a battery tool charges. Order 80 makes it read the tip after
+ * position and charge while the sweep charges. Order 80 makes it read the tip after
  * ToolViewModel, at default order, has posed it this frame.
  */
 using UnityEngine;
@@ -185,7 +185,7 @@ namespace VideUnDesert.Player
             }
 
             EndingConfig endConfig = EndingState.Config;
-            // While a battery tool holds charge, the shader point follows the tool itself, with
+            // While the sweep holds charge, the shader point follows the tool itself, with
             // the gather radius from the ending config and a faster flow.
             if (definition != null && definition.kind == ToolKind.Sweep && endConfig != null && tool.Charge > 0f)
             {

@@ -1,7 +1,7 @@
 /*
  * Instantiates the current tool's view model under this transform and poses it every LateUpdate.
- * The pose starts from the definition's view pose and adds a use kick and vacuum shake. Battery
- * tools add a swing, a charge wind-up and a rest blend. Walking bob and a shared drop for swaps
+ * The pose starts from the definition's view pose and adds a use kick and vacuum shake. The
+ * sweep adds a swing, a charge wind-up and a rest blend. Walking bob and a shared drop for swaps
  * and lowering come last. State lives in 0..1 values eased each frame, and Place blends the
  * instance toward the result. TipPosition falls back to half a unit ahead of this transform when
  * there is no model.

@@ -7,8 +7,6 @@ using UnityEngine;
 
 namespace VideUnDesert.Progression
 {
-    // The notes that were shown when this build last changed.
-
     // What one tab of the notes is about.
     [System.Serializable]
     public sealed class PatchNote
@@ -22,6 +20,7 @@ namespace VideUnDesert.Progression
         public float focus = 0.5f;
     }
 
+    // The notes that were shown when this build last changed.
     public sealed class PatchNotesConfig : ScriptableObject
     {
         public string version;

@@ -51,10 +51,6 @@ namespace VideUnDesert.Progression
         public float jarLightRange = 110f;
         public float jarLightHeight = 0.5f;
         public float jarLightFlicker = 0.06f;
-        /// <summary>
-        /// Three fields share one declaration line, but each is still serialized and edited on its
-        /// own.
-        /// </summary>
         public float jarGroundLift = 0.6f, jarGroundWrap = 0.35f, jarGroundBoost = 1f;
         public float glowFromElevation = 3f, glowFullElevation = -5f;
         public float igniteSeconds = 9f;            // dessin du bocal dans le ciel vide
@@ -120,10 +116,6 @@ namespace VideUnDesert.Progression
         public float tideMaxRate = 0.02f;
         public float tideDrySeconds = 240f;
         public float tideRiseSeconds = 13f;
-        /// <summary>
-        /// Both water colors are non-HDR and keep an alpha of 1, because the three-argument Color
-        /// constructor sets alpha to 1.
-        /// </summary>
         public Color waterShallow = new Color(0.16f, 0.30f, 0.34f);
         public Color waterDeep = new Color(0.03f, 0.10f, 0.16f);
         public float waterAbsorb = 1.7f;
@@ -168,10 +160,6 @@ namespace VideUnDesert.Progression
         // Pas dans l'eau
         [Header("Pas dans l'eau")]
         public float splashDepth = 0.02f;
-        /// <summary>
-        /// splashColor is the only color in this class with alpha below 1 (0.55); every other color
-        /// is built with three components or is Color.white.
-        /// </summary>
         public Color splashColor = new Color(0.78f, 0.87f, 1f, 0.55f);
         public float splashSize = 0.035f;
     }
@@ -894,19 +882,19 @@ namespace VideUnDesert.Progression
         [TextArea] public string description;
         public Sprite icon;
         /// <summary>
-        /// TakeGift branches on this value: Upgrade adds a stack, Eclats and Money pay immediately,
+        /// TakeGift branches on this value: Stat adds a stack, Eclats and Money pay immediately,
         /// and Worker adds crew up to the cap.
         /// </summary>
         public PerkKind kind;
-        public Stat stat;                    // pour les cadeaux Upgrade
+        public Stat stat;                    // pour les cadeaux Stat
         /// <summary>
         /// Its meaning depends on kind. Eclats pays amount × (1 + Level), so 5 at level 2 gives 15.
         /// Money pays amount minutes of current income, and Worker adds amount rounded to whole
         /// workers.
         /// </summary>
-        public float amount;                 // la part de +1 que donne le cadeau par prise (Upgrade)
+        public float amount;                 // la part de +1 que donne le cadeau par prise (Stat)
         /// <summary>
-        /// DrawGifts checks this cap only for Upgrade gifts, and TakeGift does not check it at all.
+        /// DrawGifts checks this cap only for Stat gifts, and TakeGift does not check it at all.
         /// </summary>
         public int maxStacks = 3;            // plafond de cadeaux d'un même effet
         /// <summary>
@@ -1124,7 +1112,7 @@ namespace VideUnDesert.Progression
             for (int i = 0; i < c.perks.Length; i++)
             {
                 PerkDefinition p = c.perks[i];
-                // The filters are applied in order: minimum level; Upgrade stack cap; Worker gifts
+                // The filters are applied in order: minimum level; Stat stack cap; Worker gifts
                 // when there is no crew config or the crew is full; and Crew, Machine and Pump
                 // upgrades before the player owns a crew, machine or pump.
                 if (p.minLevel > Level) continue;
@@ -1181,7 +1169,7 @@ namespace VideUnDesert.Progression
                 // adds nothing.
                 s.workers = Mathf.Min(Game.Config.crew.maxWorkers, s.workers + Mathf.RoundToInt(perk.amount));
             }
-            // Runs for every kind of gift, not only Upgrade, before Changed and GiftTaken fire.
+            // Runs for every kind of gift, not only Stat, before Changed and GiftTaken fire.
             Bonus.Invalidate();
             s.NotifyChanged();
             GiftTaken?.Invoke(perk);
@@ -1192,7 +1180,7 @@ namespace VideUnDesert.Progression
         public static string GiftEffect(PerkDefinition perk)
         {
             // Mirrors TakeGift's amounts at the current level and income, so the preview matches
-            // what taking the gift pays right now. Upgrade and Worker gifts show their description
+            // what taking the gift pays right now. Stat and Worker gifts show their description
             // instead.
             if (perk.kind == PerkKind.Eclats)
                 return "+ " + Math.Round(perk.amount * (1 + Level)).ToString() + " éclats";
